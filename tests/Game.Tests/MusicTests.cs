@@ -1,0 +1,55 @@
+using UnityEngine;
+using Xunit;
+
+public class MusicTests : World {
+	static AudioSource Source() { return Object.FindObjectOfType<MusicPlayer>().source; }
+
+	[Fact]
+	public void AnIntroIsFollowedByItsLoop() {
+		MusicManager.Play("MenuIntro");
+		EngineHost.Frame();
+		Assert.True(MusicManager.GetIsPlaying("MenuIntro"));
+		Assert.Equal("MenuIntro", MusicManager.GetWhatIsPlaying());
+		EngineHost.Run(1.1f);
+		Assert.Equal("MenuLoop", MusicManager.GetWhatIsPlaying());
+		Assert.True(Source().loop);
+		EngineHost.Run(2f);
+		Assert.Equal("MenuLoop", MusicManager.GetWhatIsPlaying());
+	}
+
+	[Fact]
+	public void ACrossFadeHandsOverToTheNewSong() {
+		MusicManager.SetVolume(0.8f);
+		MusicManager.Play("Forest");
+		EngineHost.Frame();
+		MusicManager.Play("Space", true, 1f);
+		EngineHost.Run(0.5f);
+		MusicPlayer player = Object.FindObjectOfType<MusicPlayer>();
+		Assert.InRange(player.fadeSource.volume, 0.3f, 0.5f);
+		Assert.InRange(player.source.volume, 0.3f, 0.5f);
+		EngineHost.Run(0.6f);
+		Assert.Equal("Space", MusicManager.GetWhatIsPlaying());
+		Assert.Equal(0.8f, Source().volume, 3);
+		Assert.Single(player.GetComponents<AudioSource>());
+	}
+
+	[Fact]
+	public void MusicSetterStopsTheMusicWithAnEmptySong() {
+		MusicManager.Play("Forest");
+		MusicSetter setter = null;
+		EngineHost.Build(() => { setter = Make<MusicSetter>(); setter.newSong = ""; });
+		EngineHost.Frame();
+		Assert.False(MusicManager.GetIsPlaying());
+	}
+
+	[Fact]
+	public void VideoPlayerPlaysItsMovieOnStart() {
+		MovieTexture movie = new MovieTexture();
+		VideoPlayer video = null;
+		EngineHost.Build(() => { video = Make<MeshRenderer>().gameObject.AddComponent<VideoPlayer>(); video.movie = movie; video.isLooping = false; });
+		EngineHost.Frame();
+		Assert.True(movie.isPlaying);
+		Assert.False(movie.loop);
+		Assert.Same(movie, video.GetComponent<Renderer>().material.mainTexture);
+	}
+}
