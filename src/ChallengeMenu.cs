@@ -603,9 +603,9 @@ public class ChallengeMenu : MonoBehaviour
         this.gridCamera.transform.localPosition = -Vector3.forward * 10;
         this.gridCamera.orthographicSize = 12;
 
-        // The flag is set and queued for saving at the start, so the intro plays only once even if
+        // The flag is cleared and queued for saving at the start, so the intro plays only once even if
         // it is cut short.
-        SaveManager.saveFile.adventureFirstTime = true;
+        SaveManager.saveFile.adventureFirstTime = false;
         SaveManager.saveWhenAble = true;
 
         yield return new WaitForSeconds(2);

@@ -571,7 +571,7 @@ public class CharacterSelect : MonoBehaviour {
                 bool isJapanese = LocalizationDictionary.IsJapanese(playerName);
                 LocalizationDictionary.RemoveUnknownCharacters(ref playerName, isJapanese);
 
-                Language language = isJapanese ? Language.japanese : Language.english;
+                Language language = isJapanese ? Language.Japanese : Language.English;
                 nameText.GetComponent<LocalizedText>().Write(playerName, false, language);
             }
             else if (changeName)

@@ -7,6 +7,7 @@ using UnityEngine;
 /// bottom.
 /// </summary>
 public class MenuObject : MonoBehaviour {
+    public enum directions { forward, back, up, down, left, right }
 
     /// <summary>
     /// Shared by all menu items, so whichever item called Select last is the one GetCurrSelected
@@ -665,7 +666,7 @@ public class MenuObject : MonoBehaviour {
     /// The target is swapped for toThisInstedIfJapan when the forced start language is Japanese.
     /// Nothing happens if the target is null, has no MenuObject, or a transition has started.
     /// </summary>
-    public void Jump(GameObject jumpTo, directions direction) {
+    public void Jump(GameObject jumpTo, directions direction = directions.forward) {
         GameObject tempThing = jumpTo;
         if (toThisInstedIfJapan && GameManager.instance.forceStartLanguage == Language.Japanese) {
             tempThing = toThisInstedIfJapan;

@@ -6,7 +6,7 @@ public class MenuObjectPassword : MenuObject
 	int passwordNumber = 0;
 	TextMesh myText;
 
-	protected void AtStart()
+	protected override void AtStart()
 	{
 		myText = GetComponent<TextMesh>();
 		myText.text = "0";

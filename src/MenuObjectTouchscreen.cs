@@ -1,4 +1,5 @@
 using UnityEngine;
+using directions = MenuObject.directions;
 
 /// <summary>
 /// A interface of sorts for reaching certain parts of the menus.

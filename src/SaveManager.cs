@@ -78,7 +78,7 @@ public static class SaveManager
     // clears save information for a specific key.
     public static void ClearData(string key)
     {
-        PlayerPrefs.DeleteKey(key);
+        PlayerPrefs.DeleteKey(saveFile.PlayerID + key);
         SaveData(true);
     }
 

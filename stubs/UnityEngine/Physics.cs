@@ -157,7 +157,9 @@ namespace UnityEngine {
 				if (c.Cast(ray, radius, out float d, out Vector3 n) && d <= maxDistance && d < hitInfo.distance)
 					hitInfo = new RaycastHit { distance = d, normal = n, point = ray.GetPoint(d) - n * radius, collider = c };
 			}
-			return hitInfo.collider != null;
+			if (hitInfo.collider != null) return true;
+			hitInfo = default(RaycastHit);
+			return false;
 		}
 	}
 }

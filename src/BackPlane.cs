@@ -1,0 +1,44 @@
+using UnityEngine;
+
+/// <summary>
+/// A coloured background panel (a collider on layer "BackPlane"). Platforms, lasers and portals in
+/// front of it compare their colour number with backNumber. It is tinted from the level's palette,
+/// and with a lifetime above 0 it removes itself after that many seconds (0 keeps it).
+/// </summary>
+public class BackPlane : MonoBehaviour
+{
+    public int backNumber;
+    public float lifetime = 0f;
+
+    void Start()
+    {
+        SetColor(backNumber);
+        // Read in Start, so a spawner can still change lifetime right after instantiating it.
+        if (lifetime > 0f)
+        {
+            Destroy(gameObject, lifetime);
+        }
+    }
+
+    public void SetColor(int newColor)
+    {
+        backNumber = newColor;
+        // The level's palette, with the same stand-ins Platform uses for its own palette.
+        LevelManager levelManager = FindObjectOfType<LevelManager>();
+        ColourPalette palette = levelManager ? levelManager.levelPalette : ColourPalette.shuffle;
+        if (palette == ColourPalette.original || (palette == ColourPalette.waterfall && GameManager.instance.gameMode == 4))
+        {
+            palette = ColourPalette.shuffle;
+        }
+        Color color = GameManager.instance.getColor(newColor, palette);
+        SpriteRenderer sprite = GetComponent<SpriteRenderer>();
+        if (sprite != null)
+        {
+            sprite.color = color;
+        }
+        else
+        {
+            GetComponent<Renderer>().material.color = color;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Power-up sets a game can be played with.
+/// </summary>
+public enum PowerupPackageTypes
+{
+    allPowerups
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+
+/// <summary>
+/// Flips its renderer's texture through a list at a fast fixed rate, for flickering effects such as the
+/// electrified player.
+/// </summary>
+public class TextureFastSwitch : MonoBehaviour {
+	public Texture[] textures = new Texture[0];
+	public float switchTime = 0.05f; //seconds each texture shows
+
+	private Renderer myRenderer;
+	private int current = 0;
+	private float timer = 0.0f;
+
+	void Start() {
+		myRenderer = GetComponent<Renderer>();
+	}
+
+	void Update() {
+		if(myRenderer == null || textures.Length == 0) {
+			return;
+		}
+		timer -= Time.deltaTime;
+		if(timer <= 0) {
+			timer = switchTime;
+			current = (current + 1) % textures.Length;
+			myRenderer.material.mainTexture = textures[current];
+		}
+	}
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds its level at its own time scale every frame, until blocked (the level transition blocks
+/// it for its slow-motion beat).
+/// </summary>
+public class TimeOverride : MonoBehaviour
+{
+    public float timeScale = 1f;
+    public bool blocked = false;
+
+    void Update()
+    {
+        if (!blocked)
+        {
+            Time.timeScale = timeScale;
+        }
+    }
+}
