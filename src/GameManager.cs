@@ -168,10 +168,26 @@ public class GameManager : Photon.MonoBehaviour
         DontDestroyOnLoad(gameObject);
         colorSet = colourPalettes[(int)ColourPalette.standard].colours;
         ResetStats();
+        // Start-up: offline play until NetworkManager connects, then the save, the video settings,
+        // the bindings and the saved options (the achievements load in Start, once the scene's objects are awake).
+        PhotonNetwork.offlineMode = true;
+        SaveManager.FileLoad();
+        QualityControl.Init();
+        CustomInput.Init();
+        if (SaveManager.saveFile.optionsSaved)
+        {
+            LocalizationDictionary.ChangeLanguage((Language)SaveManager.saveFile.language);
+            MenuObjectSettings.fun = (FunTypes)SaveManager.saveFile.fun;
+            MenuObjectSettings.musicVolume = SaveManager.saveFile.musicVolume;
+            MenuObjectSettings.sfxVolume = SoundManager.sfxVol = SaveManager.saveFile.sfxVolume;
+            MenuObjectSettings.voicesVolume = SoundManager.playerVol = SaveManager.saveFile.voicesVolume;
+            MusicManager.SetVolume(MenuObjectSettings.musicVolume);
+        }
     }
 
     void Start()
     {
+        AchievementTracker.Init();
         if (forceStartLanguage != Language.none)
         {
             LocalizationDictionary.ChangeLanguage(forceStartLanguage);

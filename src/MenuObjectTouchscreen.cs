@@ -53,10 +53,10 @@ public class MenuObjectTouchscreen : MonoBehaviour
             {
                 if(!menuObject.selected && menuObject.onTouchSelect)
                 {
-					// Moves selection away from the current item by jumping onto this object
+					// Moves selection away from the current item by jumping onto the item
 					// rather than selecting directly, so the current item can run its leave logic.
 					if(MenuObject.GetCurrSelected() != null && MenuObject.GetCurrSelected() != menuObject)
-						MenuObject.GetCurrSelected().Jump(this.gameObject, directions.left);
+						MenuObject.GetCurrSelected().Jump(menuObject.gameObject, directions.left);
 					else
 						menuObject.Select(null);
                 }

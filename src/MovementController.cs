@@ -882,7 +882,7 @@ public class MovementController : Photon.MonoBehaviour {
 		}
 		// The x of the boost direction is mirrored to match facing. The vector's magnitude becomes
 		// boostSpeed, so a direction of (12,0) dashes at 12.
-		boostDir = new Vector3(newBoostDir.x*(lookingRight ? 1 : -1), newBoostDir.y, 0);
+		boostDir = new Vector3(newBoostDir.x*(lookingRight ? 1 : -1), newBoostDir.y, 0).normalized;
 		boostTime = newBoostTime;
 		initBoostTime = boostTime;
 		boostSpeed = newBoostDir.magnitude;

@@ -32,15 +32,12 @@ public class NetworkManager : Photon.MonoBehaviour
 	public int kingLevels = 5;
 	public int arenaLevels = 5;
 	public string gameVersion = "1.0";
-	/// <summary>Shown when the on-screen back button is released in online play.</summary>
-	public GameObject disconnectPrompt;
 	[HideInInspector]
 	public bool touchBackStart;
 	[HideInInspector]
 	public bool touchBackEnd;
 
 	private string password = string.Empty;
-	private bool promptOpen;
 
 	static NetworkManager()
 	{
@@ -71,11 +68,6 @@ public class NetworkManager : Photon.MonoBehaviour
 			ResetLists(false);
 			PhotonNetwork.offlineMode = false;
 			PhotonNetwork.ConnectUsingSettings(gameVersion);
-		}
-		if (instance == this && touchBackEnd && !promptOpen && disconnectPrompt)
-		{
-			promptOpen = true;
-			Instantiate(disconnectPrompt);
 		}
 	}
 
@@ -233,11 +225,10 @@ public class NetworkManager : Photon.MonoBehaviour
 	}
 
 	/// <summary>
-	/// The disconnect prompt was turned down.
+	/// The disconnect prompt was turned down: the connection stays and the back touch is spent.
 	/// </summary>
 	public void DontDisconnect()
 	{
-		promptOpen = false;
 		touchBackStart = false;
 		touchBackEnd = false;
 	}

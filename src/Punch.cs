@@ -14,7 +14,7 @@ public class Punch : MonoBehaviour {
 	public GameObject visual; //the swing, turned toward the attack's direction
 	public float reach = 1.0f; //how far toward the attack's direction the punch sits
 	public float[] attackTimes = { 0.2f, 0.2f, 0.4f, 0.25f, 0.3f }; //how long each attack lasts
-	public Vector2[] lunges = { new Vector2(4, 0), new Vector2(4, 0), new Vector2(0, -20), new Vector2(0, 14), new Vector2(5, 0) }; //for MovementController.ForceBoost, x forward
+	public Vector2[] lunges = { new Vector2(16, 0), new Vector2(16, 0), new Vector2(0, -20), new Vector2(0, 14), new Vector2(25, 0) }; //for MovementController.ForceBoost: the dash velocity, x forward
 	public float[] stunTimes = { 1.0f, 1.0f, 1.0f, 1.0f, 1.5f };
 	public Vector2[] hitForces = { new Vector2(12, 8), new Vector2(12, 8), new Vector2(8, 4), new Vector2(4, 14), new Vector2(18, 10) }; //knockback, x away from the attacker
 	public float hitStop = 0.1f; //how long both players freeze when a punch lands

@@ -63,7 +63,7 @@ public static class QualityControl
 
     public static void RestoreSettings()
     {
-        if (vSync != prevVSync)
+        if (vSync != prevVSync || isFullScreen != prevFullScreen || currRes != prevRes || currQuality != prevQuality)
         {
             Debug.Log("Restoring settings");
             vSync = prevVSync;

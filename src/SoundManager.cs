@@ -53,6 +53,7 @@ public static class SoundManager {
 	public static AudioSource PlayVoice(string key, bool isVal, int player, int n, string costumeCode) {
 		string voice = string.IsNullOrEmpty(costumeCode) ? (isVal ? "Val" : "Hue") : costumeCode;
 		AudioClip clip = Resources.Load<AudioClip>("Voices/" + voice + "/" + key + Random.Range(1, n + 1));
+		Speaker(); // a new speaker gets a new voices array, which the assignment below must already see
 		if (voices[player] == null) {
 			voices[player] = Speaker().AddComponent<AudioSource>();
 		}

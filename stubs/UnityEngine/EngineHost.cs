@@ -131,8 +131,20 @@ namespace UnityEngine {
 		}
 
 		internal static void ComponentAdded(Component c) {
+			FillSerializedFields(c);
 			if (c.gameObject.isAsset) return;
 			if (deferred != null) deferred.Add(c); else Wake(c);
+		}
+
+		/// <summary>As the engine's serializer does, a script's serialized string, array and list fields are never null.</summary>
+		static void FillSerializedFields(Component c) {
+			for (Type t = c.GetType(); t != null && t.Assembly != engineAssembly; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					if (f.IsNotSerialized || f.IsInitOnly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(c) != null) continue;
+					if (f.FieldType == typeof(string)) f.SetValue(c, "");
+					else if (f.FieldType.IsArray && f.FieldType.GetArrayRank() == 1) f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+					else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(f.FieldType));
+				}
 		}
 
 		static void Wake(Component c) {
