@@ -43,7 +43,6 @@ public static class Scenes {
 		gameManager.transition = Transition();
 		gameManager.menuNumber = MenuScene;
 		gameManager.victoryScreenNumber = MenuScene;
-		gameManager.gameSettingsNumber = CharacterSelectScene;
 		gameManager.randomRunEasyLow = RunLevelScene;
 		gameManager.runLevels = new int[] { RunLevelScene };
 		gameManager.easyRunLevels = new int[] { RunLevelScene };

@@ -35,7 +35,7 @@ namespace UnityEngine {
 			pendingLevel = -1; pendingAsync = null; fixedAccumulator = 0;
 			quitRequested = false; errors.Clear();
 			Application.loadedLevel = 0; Application.loadedLevelName = "";
-			Time.Reset(); Input.Reset(); PlayerPrefs.Reset(); Physics.Reset();
+			Time.Reset(); Input.Reset(); PlayerPrefs.Reset(); Physics.Reset(); Screen.Reset();
 		}
 
 		public static void RegisterScene(string name, Action build) { sceneNames.Add(name); sceneBuilders.Add(build); }

@@ -1,6 +1,6 @@
 // Stand-in for the engine (Unity): rigid bodies, box and sphere colliders, ray and sphere casts, layers.
-// Bodies move by their velocity (and gravity) in the fixed step; contacts are not solved: whoever plays the
-// engine's part sends the trigger and collision messages.
+// Bodies move by their velocity (and gravity) in the fixed step and are pushed out of the solid boxes they overlap;
+// whoever plays the engine's part sends the trigger and collision messages.
 using System;
 using System.Collections.Generic;
 
@@ -127,7 +127,33 @@ namespace UnityEngine {
 		internal static void Reset() { gravity = new Vector3(0, -9.81f, 0); ignored.Clear(); }
 
 		internal static void Step(float dt) {
-			foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>()) body.Step(dt);
+			foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>()) { body.Step(dt); Separate(body); }
+		}
+
+		// Solid contacts: a moving body's solid box is pushed out of the solid boxes it overlaps, along the shallowest
+		// axis, and stops moving into them. Pairs set to ignore each other, players with players and players with
+		// "PlatformNoPlayer" pass through.
+		static void Separate(Rigidbody body) {
+			if (body.isKinematic) return;
+			int player = LayerMask.NameToLayer("Player"), noPlayer = LayerMask.NameToLayer("PlatformNoPlayer");
+			foreach (BoxCollider mine in body.GetComponents<BoxCollider>()) {
+				if (!mine.enabled || mine.isTrigger) continue;
+				foreach (BoxCollider other in Object.FindObjectsOfType<BoxCollider>()) {
+					if (!other.enabled || other.isTrigger || other.attachedRigidbody == body || ignored.Contains((mine, other))) continue;
+					int a = mine.gameObject.layer, b = other.gameObject.layer;
+					if (a == player && (b == player || b == noPlayer) || b == player && a == noPlayer) continue;
+					Bounds m = mine.bounds, o = other.bounds;
+					if (!m.Intersects(o)) continue;
+					float dx = m.center.x < o.center.x ? o.min.x - m.max.x : o.max.x - m.min.x;
+					float dy = m.center.y < o.center.y ? o.min.y - m.max.y : o.max.y - m.min.y;
+					float dz = m.center.z < o.center.z ? o.min.z - m.max.z : o.max.z - m.min.z;
+					Vector3 v = body.velocity;
+					if (Mathf.Abs(dy) <= Mathf.Abs(dx) && Mathf.Abs(dy) <= Mathf.Abs(dz)) { body.transform.position += new Vector3(0, dy, 0); if (v.y * dy < 0) v.y = 0; }
+					else if (Mathf.Abs(dx) <= Mathf.Abs(dz)) { body.transform.position += new Vector3(dx, 0, 0); if (v.x * dx < 0) v.x = 0; }
+					else { body.transform.position += new Vector3(0, 0, dz); if (v.z * dz < 0) v.z = 0; }
+					body.velocity = v;
+				}
+			}
 		}
 
 		public static void IgnoreCollision(Collider a, Collider b) { IgnoreCollision(a, b, true); }

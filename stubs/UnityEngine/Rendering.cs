@@ -139,6 +139,7 @@ namespace UnityEngine {
 		public static Resolution[] resolutions { get { return (Resolution[])modes.Clone(); } }
 		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
 		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+		internal static void Reset() { SetResolution(1280, 720, false); QualitySettings.SetQualityLevel(5); QualitySettings.vSyncCount = 1; }
 	}
 	public static class QualitySettings {
 		public static readonly string[] names = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
