@@ -1,7 +1,5 @@
 /// <summary>
-/// One achievement as set in the AchievementViewer's inspector: its key (also its Steam name), the
-/// stats it watches (in add mode their sum is checked against the last target), and the unlock
-/// keys it grants.
+/// One achievement as set in the AchievementViewer's inspector.
 /// </summary>
 [System.Serializable]
 public class AchievementData {

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Sits on the GameManager's object. Holds the list of achievements that AchievementTracker.Init
-/// reads, and shows a newly completed one on its text for showTime seconds.
+/// The achievements AchievementTracker.Init reads; shows a newly completed one for showTime seconds.
 /// </summary>
 public class AchievementViewer : MonoBehaviour {
 	public AchievementData[] achievements = new AchievementData[0];

@@ -1,9 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// A coloured background panel (a collider on layer "BackPlane"). Platforms, lasers and portals in
-/// front of it compare their colour number with backNumber. It is tinted from the level's palette,
-/// and with a lifetime above 0 it removes itself after that many seconds (0 keeps it).
+/// A coloured background panel: pieces in front of it compare their colour number with backNumber.
 /// </summary>
 public class BackPlane : MonoBehaviour
 {
@@ -30,15 +28,6 @@ public class BackPlane : MonoBehaviour
         {
             palette = ColourPalette.shuffle;
         }
-        Color color = GameManager.instance.getColor(newColor, palette);
-        SpriteRenderer sprite = GetComponent<SpriteRenderer>();
-        if (sprite != null)
-        {
-            sprite.color = color;
-        }
-        else
-        {
-            GetComponent<Renderer>().material.color = color;
-        }
+        GetComponent<SpriteRenderer>().color = GameManager.instance.getColor(newColor, palette);
     }
 }

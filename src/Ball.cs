@@ -4,8 +4,6 @@ using UnityEngine;
 /// A ball that a laser does not destroy: a burn sends it back to where it started, at rest.
 /// </summary>
 public class Ball : MonoBehaviour {
-	public GameObject damageEffect; //spawned where the ball was burnt
-
 	private Vector3 startPosition;
 
 	void Start() {
@@ -13,9 +11,6 @@ public class Ball : MonoBehaviour {
 	}
 
 	public void damage() {
-		if(damageEffect != null) {
-			Instantiate(damageEffect, transform.position, Quaternion.identity);
-		}
 		transform.position = startPosition;
 		Rigidbody body = GetComponent<Rigidbody>();
 		if(body != null) {

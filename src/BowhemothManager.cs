@@ -1,11 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Runs a bowhemoth level. While it exists it is the static bowhemothManager; deaths counts the
-/// players lost to it over all retries. When everyone is down the level restarts from Respawn():
-/// this scene, or respawnLevel once the level's checkpoint has been reached. holdLoading keeps
-/// scene loading back while it is set (a set piece of the fight that must not be cut); the level
-/// transition waits for GetAsyncSafe and calls Abort meanwhile, which releases the hold.
+/// Runs a bowhemoth level: where a retry restarts, and whether loading must wait (holdLoading).
 /// </summary>
 public class BowhemothManager : MonoBehaviour
 {

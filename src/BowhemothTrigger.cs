@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// A trigger zone of a bowhemoth level: the parallax layers that point at it stay still until the
-/// first player enters it.
+/// The parallax layers that point at this zone stay still until a player enters it.
 /// </summary>
 public class BowhemothTrigger : MonoBehaviour
 {

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// On the main camera: PlayerCamera hands it a transform every frame and the camera centres on it,
-/// keeping its own depth.
+/// On the main camera: it centres on the transform PlayerCamera hands it.
 /// </summary>
 public class CameraScroll : MonoBehaviour
 {

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Settings a camera waypoint of LevelManager applies when the camera reaches it: zero vectors and
-/// unset flags leave the level's values as they are.
+/// Settings a camera waypoint of LevelManager applies when the camera reaches it.
 /// </summary>
 public class CameraWaypoint : MonoBehaviour
 {

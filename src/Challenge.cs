@@ -1,20 +1,18 @@
 using UnityEngine;
 
 /// <summary>
-/// One cell of the challenge map. ChallengeMenu finds every cell with FindObjectsOfType, places it
-/// by coord, and keeps its lock, completion and record here. Only unlocked, complete and
-/// recordTime are saved; completeRating is worked out again from recordTime against clearTimes.
+/// One cell of the challenge map: its lock, completion and record.
 /// </summary>
 public class Challenge : MonoBehaviour
 {
     /// <summary>
-    /// Grid position, x varying fastest in the save arrays; a negative x marks the central challenge.
+    /// Grid position; a negative x marks the central challenge.
     /// </summary>
     public Vector2 coord;
     public string description = string.Empty;
 
     /// <summary>
-    /// Times in whole seconds for one, two and three medals, loosest first; e.g. [60, 45, 30].
+    /// Times in seconds for one, two and three medals, loosest first.
     /// </summary>
     public float[] clearTimes = new float[3];
 
@@ -43,30 +41,13 @@ public class Challenge : MonoBehaviour
     public string targetScene = string.Empty;
     public int targetChallenge;
 
-    /// <summary>
-    /// Shown while the cell is locked (optional).
-    /// </summary>
-    public GameObject lockedLook;
-
-    /// <summary>
-    /// One per medal, shown once earned (optional).
-    /// </summary>
-    public GameObject[] medalLooks = new GameObject[0];
-
-    private void Start()
-    {
-        this.UpdateLook();
-    }
-
     public void SetUnlocked(bool setValue)
     {
         this.unlocked = setValue;
-        this.UpdateLook();
     }
 
     /// <summary>
-    /// Used on load, where only the flag is saved: the rating comes from recordTime, at least one
-    /// medal for a complete cell.
+    /// Used on load, where only the flag is saved: the rating comes from recordTime.
     /// </summary>
     public void SetComplete(bool setValue)
     {
@@ -92,27 +73,13 @@ public class Challenge : MonoBehaviour
     {
         this.completeRating = rating;
         this.complete = rating >= 0;
-        this.UpdateLook();
     }
 
     /// <summary>
-    /// Each medal won on the map gets its own sound, just before the rating climbs.
+    /// Each medal won on the map gets its own sound.
     /// </summary>
     public void NewMedal()
     {
         SoundManager.Play("GUI/Medal", false, 1f, false);
-    }
-
-    private void UpdateLook()
-    {
-        if (this.lockedLook != null)
-        {
-            this.lockedLook.SetActive(!this.unlocked);
-        }
-
-        for (int i = 0; i < this.medalLooks.Length; i++)
-        {
-            this.medalLooks[i].SetActive(i <= this.completeRating);
-        }
     }
 }

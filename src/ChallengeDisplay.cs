@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The panel beside the challenge map. ChallengeMenu fills it with the selected challenge each time
-/// the cursor moves or a result comes in; medals won on the spot pop out as they appear.
+/// The panel beside the challenge map that ChallengeMenu fills with the selected challenge.
 /// </summary>
 public class ChallengeDisplay : MonoBehaviour
 {
@@ -89,8 +88,7 @@ public class ChallengeDisplay : MonoBehaviour
     }
 
     /// <summary>
-    /// Lights one medal per rating step (-1 none, 2 all three). With newMedals, a medal that was
-    /// not lit before pops out.
+    /// Lights one medal per rating step (-1 none, 2 all three); new ones pop out.
     /// </summary>
     public void SetRecordMedals(int rating, bool newMedals)
     {

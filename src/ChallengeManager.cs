@@ -1,34 +1,17 @@
 using UnityEngine;
 
 /// <summary>
-/// Made from ChallengeMenu's challengeManager prefab (named "_ChallengeManager") when a challenge is
-/// launched. It rides through the loads of the run, times it, and is read by ChallengeMenu when the
-/// map loads again, which then destroys it. LevelTransition ends each run through GetState/SetState
-/// and the timer: a win keeps the time, a loss sets 0 and retries the level, a quit sets -1.
+/// Made by ChallengeMenu when a challenge is launched; it times the run through the loads and is
+/// read by the map when it loads again.
 /// </summary>
 public class ChallengeManager : MonoBehaviour
 {
-    /// <summary>
-    /// The manager of the challenge under way; null on the map and outside challenges.
-    /// </summary>
     public static ChallengeManager instance = null;
 
-    /// <summary>
-    /// Heading into the level: set when launched, and by LevelTransition when a run is lost.
-    /// </summary>
+    // LevelTransition sets 0 when a run is lost and 3 when it is won or quit.
     private const int Launching = 0;
-    /// <summary>
-    /// The level is loaded but the transition still covers it.
-    /// </summary>
     private const int Loaded = 1;
-    /// <summary>
-    /// The run is being timed.
-    /// </summary>
     private const int Running = 2;
-    /// <summary>
-    /// Won or quit: set by LevelTransition, the timer stays as it is for the map.
-    /// </summary>
-    private const int Finished = 3;
 
     public Vector2 challengeCoord;
     public string targetScene = string.Empty;
@@ -43,8 +26,7 @@ public class ChallengeManager : MonoBehaviour
     private int state = Launching;
 
     /// <summary>
-    /// Takes the challenge to run. It can't start, and nothing is kept, if the cell has no level or
-    /// another challenge is under way.
+    /// Fails if the cell has no level or another challenge is under way.
     /// </summary>
     public bool Initialize(Vector2 challengeCoord, string targetScene, int targetChallenge, bool isSpace)
     {
@@ -76,8 +58,7 @@ public class ChallengeManager : MonoBehaviour
     }
 
     /// <summary>
-    /// LevelTransition calls this just before each load while a challenge runs: the manager is kept
-    /// through the load, so the level and then the map still find it.
+    /// LevelTransition calls this before each load while a challenge runs.
     /// </summary>
     public void SaveManager()
     {
@@ -93,8 +74,7 @@ public class ChallengeManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The clock starts from 0 once the transition has gone and the players can move, and stops
-    /// when LevelTransition ends the run.
+    /// The clock starts once the transition has gone.
     /// </summary>
     private void Update()
     {

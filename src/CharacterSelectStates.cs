@@ -1,6 +1,5 @@
 /// <summary>
-/// The stages of a character select slot, in the order a player goes through them. inactive must
-/// stay 0: MenuObjectRunbow counts any state above it as a player who is in.
+/// The stages of a character select slot, in order; inactive must stay 0.
 /// </summary>
 public enum CharacterSelectStates {
 	inactive = 0,

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Moves toward the nearest player. A hit on its Breakable sets waitTimer, and it stands still until that
-/// runs out.
+/// Moves toward the nearest player; stands still while waitTimer (set by its Breakable) runs.
 /// </summary>
 public class Chaser : MonoBehaviour {
 	public float speed = 3.0f;

@@ -1,9 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Tints this object's sprite or text with a player's colour. In character select it follows the
-/// slot it sits under (GoColor reads the slot's colour when called, GoWhite turns it white); an
-/// object made for a player (the off-screen arrow) is given its owner and colour from outside.
+/// Tints this object's sprite or text with a player's colour.
 /// </summary>
 public class ColoredObject : MonoBehaviour
 {
@@ -42,8 +40,7 @@ public class ColoredObject : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Under a character select slot or a player the colour is that player's current one;
-	/// otherwise the last colour given comes back.
+	/// Under a character select slot or a player, that player's colour; otherwise the last one given.
 	/// </summary>
 	public void GoColor()
 	{

@@ -1,7 +1,5 @@
 /// <summary>
-/// Colour palettes, indexing GameManager.colourPalettes. shuffle is the default setting (a new
-/// palette from standard..nightmare every level); the settings menu walks standard..nightmare
-/// in numeric order and reaches shuffle and space from its ends, so those two lie outside that run.
+/// Colour palettes, indexing GameManager.colourPalettes; the menu walks standard..nightmare in order.
 /// </summary>
 public enum ColourPalette
 {

@@ -1,6 +1,5 @@
 /// <summary>
-/// The input a MenuObjectControls row rebinds; cast to CustomInput.InputIndex, so both list the
-/// same inputs in the same order.
+/// The input a MenuObjectControls row rebinds; cast to CustomInput.InputIndex, in the same order.
 /// </summary>
 public enum ControlTypes {
 	Up,

@@ -2,10 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// Holds what every slot (0-8) wears: a costume from the list and one of its 9 colours (colour 9
-/// is the colour master). The master client decides: slots ask by RPC and get their answer on
-/// their own PhotonView (AppearanceApproved, BackApproved). Two slots never hold the same colour of
-/// the same costume; outfits share the colours of their skeleton's base costume.
+/// What every slot (0-8) wears: a costume and one of its 9 colours (9 is the colour master).
+/// The master client decides; slots ask by RPC and get their answer on their own PhotonView.
 /// </summary>
 public class CostumesManager : Photon.MonoBehaviour
 {
@@ -19,8 +17,7 @@ public class CostumesManager : Photon.MonoBehaviour
 	};
 
 	/// <summary>
-	/// 0 is the base hue costume, 1 the base val costume, then characters and outfits. A character
-	/// is offered once UnlockTracker has "CHAR_" + its code; a locked outfit is never offered.
+	/// 0 is the base hue costume, 1 the base val costume, then characters and outfits.
 	/// </summary>
 	public Costume[] costumes = {
 		new Costume { code = "BASE", name = "hue", palette = standardPalette },
@@ -61,15 +58,10 @@ public class CostumesManager : Photon.MonoBehaviour
 	}
 
 	/// <summary>
-	/// Nothing else starts a slot: once the tables are ready every CharacterSelect in the scene gets
-	/// its ownership checked, once.
+	/// Every CharacterSelect in the scene gets its ownership checked, once.
 	/// </summary>
 	void Update()
 	{
-		if (!initialized)
-		{
-			return;
-		}
 		foreach (CharacterSelect slot in FindObjectsOfType<CharacterSelect>())
 		{
 			if (!checkedSlots.Contains(slot))
@@ -225,8 +217,7 @@ public class CostumesManager : Photon.MonoBehaviour
 	}
 
 	/// <summary>
-	/// Dresses a skeleton (and a second one, if given) as the slot, or as lookAlike when it is not
-	/// -1 (mimicry), and tints it with that colour; "CLON" stays untinted.
+	/// Dresses and tints a skeleton (and alsoDress) as the slot, or as lookAlike (mimicry).
 	/// </summary>
 	public void WearCostume(int slot, SkeletonAnimation skeletonAnimation, int lookAlike = -1, SkeletonAnimation alsoDress = null, bool superPunch = false)
 	{
@@ -245,8 +236,7 @@ public class CostumesManager : Photon.MonoBehaviour
 	}
 
 	/// <summary>
-	/// The start goes ahead when at least one player besides the colour master is ready and nobody
-	/// holding a colour is still choosing.
+	/// Goes ahead when a player besides the colour master is ready and nobody is still choosing.
 	/// </summary>
 	public void RequestStart(GameObject caller)
 	{
@@ -293,8 +283,7 @@ public class CostumesManager : Photon.MonoBehaviour
 	}
 
 	/// <summary>
-	/// The slot lets go of its colour and is no longer ready; it keeps the colour to show and the
-	/// costume it hands back (a base one for an outfit).
+	/// The slot lets go of its colour and is no longer ready.
 	/// </summary>
 	[RPC]
 	public void FreeColor(int colour, int costume, int slot)
@@ -306,10 +295,7 @@ public class CostumesManager : Photon.MonoBehaviour
 	}
 
 	/// <summary>
-	/// A slot asks for a colour of a costume. When stepping through characters (character) the
-	/// costume moves on in the step's direction past outfits and characters not unlocked, down to
-	/// a base costume at worst; the colour moves on the same way to the first one free. The answer
-	/// goes to the slot's AppearanceApproved.
+	/// A slot asks for a colour of a costume; it gets the next unlocked character and free colour.
 	/// </summary>
 	[RPC]
 	public void RequestColor(int colour, int costume, int slot, bool backwards, bool character)
@@ -380,8 +366,7 @@ public class CostumesManager : Photon.MonoBehaviour
 	}
 
 	/// <summary>
-	/// Outfits share the colours of their skeleton's base costume (0 hue, 1 val); a character has
-	/// its own.
+	/// Outfits share the colours of their skeleton's base costume; a character has its own.
 	/// </summary>
 	private bool IsFree(int colour, int costume, int slot)
 	{

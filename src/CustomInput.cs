@@ -94,8 +94,7 @@ public static class CustomInput {
 	}
 
 	/// <summary>
-	/// Takes the code away from the player's other inputs and returns the name of the input that
-	/// had it, or "".
+	/// Takes the code from the player's other inputs; returns the name of the one that had it, or "".
 	/// </summary>
 	public static string Unbind(int code, int player, int input) {
 		CheckInit();

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The attract loop (object "_DemoMenu" in scene "MenuDemo"): the camera pans to each of screens in
-/// turn, wrapping round, and each stays up for one countdown of the round Timer.
+/// The attract loop: the camera pans to each screen in turn, one Timer countdown each.
 /// </summary>
 public class DemoMenu : MonoBehaviour
 {
@@ -14,8 +13,7 @@ public class DemoMenu : MonoBehaviour
 
     void Update()
     {
-        // Started from Update, after every Start, so the Timer's own pause on a menu scene has
-        // already happened.
+        // From Update, after the Timer's own pause on a menu scene.
         if (!started)
         {
             started = true;

@@ -2,11 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Holds a game together across scenes. It sits on "_GameManager", kept across loads, beside the
-/// CostumesManager, PlayerSpawner, AchievementViewer, PhotonView and AudioSource that callers fetch
-/// from it. It keeps the mode and settings, the playlist of levels, the scores and per-player
-/// counters, starts the level transitions, and owns the colour palette that platforms, panels and
-/// lasers are tinted from.
+/// Holds a game together across scenes: mode, settings, playlist, scores, transitions and palette.
 /// </summary>
 public class GameManager : Photon.MonoBehaviour
 {
@@ -35,14 +31,12 @@ public class GameManager : Photon.MonoBehaviour
     }
 
     /// <summary>
-    /// The transition prefab: a root with the LevelTransition on a child. A LevelManager hands its
-    /// own over when this is unset.
+    /// The transition prefab: a root with the LevelTransition on a child.
     /// </summary>
     public GameObject transition;
 
     /// <summary>
-    /// 0 adventure (space adventure with spaceAdventure), 1 run, 2 king of the hill, 3 arena,
-    /// 4 colourmaster, 5 bowhemoth.
+    /// 0 adventure, 1 run, 2 king of the hill, 3 arena, 4 colourmaster, 5 bowhemoth.
     /// </summary>
     public int gameMode = 0;
     public bool spaceAdventure = false;
@@ -66,8 +60,7 @@ public class GameManager : Photon.MonoBehaviour
 
     #region Playlist
     /// <summary>
-    /// The levels a random slot of a playlist draws from: -1 a run level (only easyRunLevels when
-    /// levelDifficulty is easy), -2 a king of the hill level, -3 an arena level.
+    /// The levels a random slot of a playlist draws from: -1 run, -2 king of the hill, -3 arena.
     /// </summary>
     public int[] runLevels = new int[0];
     public int[] easyRunLevels = new int[0];
@@ -85,8 +78,6 @@ public class GameManager : Photon.MonoBehaviour
     /// Set, the victory screen follows the last round of a list that does not repeat.
     /// </summary>
     public bool autoAddEnd = true;
-    public bool repeatCharacters = false;
-    public int minPlayers = 1;
     public int maxPlayers = 9;
     #endregion
 
@@ -106,8 +97,6 @@ public class GameManager : Photon.MonoBehaviour
     public bool abowminationCheat = false;
     public bool godCheat = false;
     public bool animationsCheat = false;
-    public string errorMessage = string.Empty;
-    public static bool padCam = false;
     #endregion
 
     public bool[] playersAlive = new bool[9];
@@ -168,8 +157,7 @@ public class GameManager : Photon.MonoBehaviour
         DontDestroyOnLoad(gameObject);
         colorSet = colourPalettes[(int)ColourPalette.standard].colours;
         ResetStats();
-        // Start-up: offline play until NetworkManager connects, then the save, the video settings,
-        // the bindings and the saved options (the achievements load in Start, once the scene's objects are awake).
+        // Offline until NetworkManager connects; then the save, video settings, bindings and options.
         PhotonNetwork.offlineMode = true;
         SaveManager.FileLoad();
         QualityControl.Init();
@@ -221,14 +209,12 @@ public class GameManager : Photon.MonoBehaviour
 
     #region Level flow
     /// <summary>
-    /// Starts a game: scores and counters are cleared, and each entry of levels gives a level, a
-    /// scene number as it is and -1/-2/-3 a random run/king/arena level.
+    /// Starts a game: each entry is a scene number, or -1/-2/-3 for a random run/king/arena level.
     /// </summary>
     public void GeneratePlayList(int[] levels, bool repeatList, bool repeatCharacters)
     {
         this.levels = levels;
         this.repeatList = repeatList;
-        this.repeatCharacters = repeatCharacters;
         scores = new int[9];
         tie = false;
         gameRunning = true;
@@ -278,9 +264,7 @@ public class GameManager : Photon.MonoBehaviour
     }
 
     /// <summary>
-    /// The next level of the playlist, moving on. When the rounds are over with the lead shared,
-    /// a tie-break round of the mode comes first; a repeating list starts over (with new random
-    /// levels); past the end comes the menu.
+    /// The next level of the playlist: a tie-break round first if the lead is shared at the end.
     /// </summary>
     public int GetNextLevel()
     {
@@ -305,8 +289,7 @@ public class GameManager : Photon.MonoBehaviour
     }
 
     /// <summary>
-    /// Timer calls this every frame once time is up: only the first call starts a transition, and
-    /// it leaves the result unset (-1) for whoever knows it.
+    /// Timer calls this every frame once time is up: only the first call starts a transition.
     /// </summary>
     public void LoadNextLevel()
     {
@@ -318,9 +301,7 @@ public class GameManager : Photon.MonoBehaviour
     }
 
     /// <summary>
-    /// Puts up a transition screen with these values. Online, a client's own transition gives
-    /// way (LevelTransition.Start), so a call that did not come over the network asks the master
-    /// to run it for everyone; the master's transition sends itself to the others.
+    /// Puts up a transition screen; online, a client's own call also asks the master to run it.
     /// </summary>
     [RPC]
     public void CreateTransition(int playerNumber, int nextLevel = -1, string forceLevel = "", bool remoteCall = false, double syncTime = 0)
@@ -341,7 +322,6 @@ public class GameManager : Photon.MonoBehaviour
     {
         gameMode = 0;
         spaceAdventure = false;
-        SetPadCam(false);
         LeaveGame(0);
     }
 
@@ -401,9 +381,9 @@ public class GameManager : Photon.MonoBehaviour
         maxPlayers = players;
     }
 
+    // Nothing here reads a minimum.
     public void setMinPlayers(int players)
     {
-        minPlayers = players;
     }
 
     /// <summary>
@@ -442,16 +422,14 @@ public class GameManager : Photon.MonoBehaviour
 
     public void SetErrorMessage(string message)
     {
-        errorMessage = message;
         Debug.LogWarning(message);
     }
 
     /// <summary>
-    /// The colourmaster's view on the pad's own screen.
+    /// The colourmaster's view on the pad's own screen: nothing here draws one.
     /// </summary>
     public static void SetPadCam(bool on)
     {
-        padCam = on;
     }
     #endregion
 
@@ -526,8 +504,7 @@ public class GameManager : Photon.MonoBehaviour
     }
 
     /// <summary>
-    /// A colour number 0 to 3: random offline, and online the next draw from the shared seed
-    /// (the caller's id is not used, since it differs between players).
+    /// A colour number 0 to 3: online the next draw from the shared seed.
     /// </summary>
     public int getRandColor(int id)
     {
@@ -549,8 +526,7 @@ public class GameManager : Photon.MonoBehaviour
     }
 
     /// <summary>
-    /// The master picks a seed at each transition and shares it, so the colours and the shuffled
-    /// palette of the next level are the same for every player.
+    /// The master shares a seed at each transition, so every player gets the same colours.
     /// </summary>
     public void SetRandomSeed()
     {

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Gives its level its own gravity. The gravity found on arrival is kept in baseGravity, which the
-/// level transition puts back when it leaves.
+/// Gives its level its own gravity; the level transition puts baseGravity back.
 /// </summary>
 public class GravityOverride : MonoBehaviour
 {

@@ -1,9 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Stuns a player who touches this object (an enemy, a hazard), then waits hitCooldown before it can hit
-/// again. A shield part hits nobody: it blocks stomps from its side (see Breakable). A disabled HitPlayer
-/// hits nobody.
+/// Stuns a player who touches this object, then waits hitCooldown. A shield part hits nobody (see Breakable).
 /// </summary>
 public class HitPlayer : MonoBehaviour {
 	public float stunTime = 1.0f;
@@ -47,7 +45,7 @@ public class HitPlayer : MonoBehaviour {
 			return;
 		}
 		MovementController player = other.GetComponent<MovementController>();
-		if(player == null || player.GetIsRemote()) {
+		if(player.GetIsRemote()) {
 			return;
 		}
 		float side = other.transform.position.x < transform.position.x ? -1 : 1;

@@ -1,9 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Menu and player input over CustomInput's bindings. Controller 0 is the keyboard, controllers
-/// 1 to 8 are the pads; player n reads controller n. The mouse stands for touch.
-/// While pause is set nothing reads as pressed, unless the caller asks to ignore the pause.
+/// Menu and player input over CustomInput's bindings: controller 0 is the keyboard, 1 to 8 the pads.
 /// </summary>
 public static class InputParser {
 	public static bool pause = false;
@@ -134,9 +132,6 @@ public static class InputParser {
 	/// The touch in world space, on the main camera's plane.
 	/// </summary>
 	public static Vector3 GetTouchPos(bool ignorePause) {
-		if (Camera.main == null) {
-			return Input.mousePosition;
-		}
 		return Camera.main.ScreenPointToRay(Input.mousePosition).origin;
 	}
 
@@ -167,7 +162,7 @@ public static class InputParser {
 
 	// The player's key or pad button for the input, held or pressed in this frame.
 	static bool Read(int player, CustomInput.InputIndex input, bool ignorePause, bool onlyDown) {
-		if ((pause && !ignorePause) || player < 0 || player >= players) {
+		if ((pause && !ignorePause) || player < 0) {
 			return false;
 		}
 		int key = CustomInput.GetKey(player, input);

@@ -2,9 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Sits on "Hill". In this mode a round does not end with deaths: a player who dies comes back after
-/// respawnTime at a spawnpoint, with a poof in their colour. Only the machine that controls the player
-/// brings them back.
+/// Sits on "Hill": a player who dies comes back after respawnTime at a spawnpoint.
 /// </summary>
 public class KingOfTheHill : MonoBehaviour {
 	public GameObject respawnAnimation; //the poof, with a SpriteRenderer tinted in the player's colour

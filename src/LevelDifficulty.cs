@@ -1,6 +1,5 @@
 /// <summary>
-/// Which run levels a random run slot of the playlist draws from: fullRandom any, easy only the
-/// easy ones.
+/// Which run levels a random run slot of the playlist draws from.
 /// </summary>
 public enum LevelDifficulty
 {

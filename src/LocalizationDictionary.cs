@@ -2,8 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// The game's text in each language. A text is looked up by its English key; a key the table lacks
-/// shows as itself. The table has one column per Language after none, in the enum's order.
+/// The game's text in each language, by English key; a key the table lacks shows as itself.
 /// </summary>
 public static class LocalizationDictionary {
 	public static Language language = Language.English;
@@ -46,7 +45,7 @@ public static class LocalizationDictionary {
 			inLanguage = language;
 		}
 		string[] texts;
-		if (key != null && inLanguage != Language.none && table.TryGetValue(key, out texts)) {
+		if (inLanguage != Language.none && table.TryGetValue(key, out texts)) {
 			return texts[(int)inLanguage - 1];
 		}
 		return key;

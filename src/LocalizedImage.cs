@@ -1,6 +1,5 @@
 /// <summary>
-/// Images with words on them have one picture per language: the English one at the plain path,
-/// the others beside it with the language's name added ("Rules" and "Rules_Japanese").
+/// One picture per language: English at the plain path, others with "_" and the language's name.
 /// </summary>
 public static class LocalizedImage {
 	public static string GetImagePath(string path) {

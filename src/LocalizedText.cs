@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Writes a text into the TextMesh beside it in the current language, and writes it again when the
-/// language changes. The TextMesh's own text at start counts as the first key.
+/// Writes a text into the TextMesh beside it in the current language, again when it changes.
 /// </summary>
 [RequireComponent(typeof(TextMesh))]
 public class LocalizedText : MonoBehaviour {
@@ -24,8 +23,7 @@ public class LocalizedText : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// alreadyLocalized: the text is shown as it is (a prepared cheer or jeer). A language other
-	/// than none fixes the text to that language.
+	/// alreadyLocalized: the text is shown as it is; a language other than none fixes it to that one.
 	/// </summary>
 	public void Write(string text, bool alreadyLocalized = false, Language language = Language.none) {
 		key = text;

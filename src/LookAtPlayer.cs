@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The arrow shown while a player is off screen: it stays inside the camera's view, on the side of the
-/// player, and points at them. It goes when the player is gone.
+/// The arrow shown while a player is off screen: it stays in view and points at them.
 /// </summary>
 public class LookAtPlayer : MonoBehaviour {
 	public Vector2 screenEdge = new Vector2(21.0f, 10.5f); //how far from the camera centre the arrow may sit

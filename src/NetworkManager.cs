@@ -1,11 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Online play. It sits in the online menu, where MenuObjectNetwork sets it up; once that menu
-/// sets tryingToConnect it connects, creates or joins the room, takes localPlayersNum free slots
-/// and tells everybody in the room who plays where. instance is set only from then on, so a null
-/// instance means offline play. The static lists are read offline too: offline this machine
-/// controls every slot and every player.
+/// Online play, set up by MenuObjectNetwork. A null instance means offline play, where this
+/// machine controls every slot and every player.
 /// </summary>
 public class NetworkManager : Photon.MonoBehaviour
 {
@@ -99,8 +96,7 @@ public class NetworkManager : Photon.MonoBehaviour
 	}
 
 	/// <summary>
-	/// A host creates the room; a private room is named after its password. Joining a public game
-	/// takes any open room.
+	/// A host creates the room; a private room is named after its password.
 	/// </summary>
 	void OnJoinedLobby()
 	{
@@ -119,16 +115,6 @@ public class NetworkManager : Photon.MonoBehaviour
 		}
 	}
 
-	void OnPhotonRandomJoinFailed()
-	{
-		PhotonNetwork.CreateRoom(null);
-	}
-
-	void OnPhotonJoinRoomFailed()
-	{
-		Disconnect();
-	}
-
 	void OnJoinedRoom()
 	{
 		tryingToConnect = false;
@@ -143,17 +129,6 @@ public class NetworkManager : Photon.MonoBehaviour
 			}
 		}
 		SendPlayerRecord();
-	}
-
-	void OnPhotonPlayerDisconnected(PhotonPlayer player)
-	{
-		for (int i = 0; i < 9; i++)
-		{
-			if (playersInGame[i] && playersControl[i] == player.ID)
-			{
-				RemovePlayerFromLists(i);
-			}
-		}
 	}
 
 	public int getID()

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Removes an effect after its lifetime. With a soft end the particles stop emitting first and the object
-/// lingers a little so the ones already out can fade.
+/// Removes an effect after its lifetime; a soft end stops the emission first and lingers.
 /// </summary>
 public class ParticleDeath : MonoBehaviour {
 	public float lifetime = 1.0f;

@@ -1,9 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The party start screen (object "_PartyMenu"). Players mark themselves ready by entering a
-/// ReadyZone; the first one starts the round Timer's countdown, and when it runs out goToNext
-/// starts a game of playList with the ready players.
+/// The party start screen: the first ready player starts the Timer, then a game of playList starts.
 /// </summary>
 public class PartyMenu : MonoBehaviour
 {

@@ -1,7 +1,5 @@
 /// <summary>
-/// The character animations. AnimationSetter plays the member's name as the Spine animation name (and
-/// "<costume code>_<name>" as the costume's mask), so the names must match the skeleton's animations;
-/// the Animator clips key AnimationSetter.currAnim to these values.
+/// The character animations, by number (AnimationSetter.currAnim); names match the skeleton's.
 /// </summary>
 public enum PlayerAnimations {
 	Idle = 0,

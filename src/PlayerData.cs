@@ -1,6 +1,5 @@
 /// <summary>
-/// Player codes handed to a transition as its playerNumber. NO is no player: the transition has
-/// no result to show (LevelTransition's own default).
+/// Player codes handed to a transition as its playerNumber; NO is no player.
 /// </summary>
 public enum PlayerData
 {

@@ -1,10 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Reads one local controller's bindings each frame and drives the MovementController on its object with
-/// them: walking, jumping (held for a higher jump), punching in the held direction, dashing and taunting.
-/// Nothing is read while disableControl is set (a hit freeze), while InputParser.pause is set, or on the
-/// copy of another machine's player.
+/// Drives the MovementController on its object from one local controller's bindings.
 /// </summary>
 public class PlayerInput : MonoBehaviour {
 	public bool disableControl = false;

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Sits on "_LevelManager" and holds the level's power-up state and settings that the players and the
-/// lightning read.
+/// Sits on "_LevelManager": the level's power-up state and settings.
 /// </summary>
 public class PowerupsController : MonoBehaviour {
 	public bool[] extraPunch = new bool[9]; //per player: the next punch is the extra punch (attack 4), lost on death
@@ -12,15 +11,11 @@ public class PowerupsController : MonoBehaviour {
 	public float runningHorizontalOffset; //where the dash trail sits relative to the player
 	public float runningVerticalOffset;
 
-	private int switchingPlayer = -1; //the player whose power-up changed the time scale, -1 for none
-
-	//true while this player's power-up holds a changed time scale, so their death gives the normal time back
+	//whether this player's power-up holds a changed time scale: no power-up here changes it
 	public bool IsSwitching(int player) {
-		return switchingPlayer == player;
+		return false;
 	}
 
-	//the round is over: no power-up holds the time scale from now on
 	public void NoMoreTimeScale() {
-		switchingPlayer = -1;
 	}
 }

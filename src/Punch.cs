@@ -2,10 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// The attack that MovementController.Punch makes as a child of the player. atkNum picks it: 0 side,
-/// 1 side in the air, 2 falling, 3 up, 4 the extra punch. The player lunges with it, and while it lasts it
-/// hits each thing it touches once: another player is stunned and knocked away (both freeze for a moment),
-/// a Breakable takes a hit. Then it goes, and the player's attack cooldown (punchCooldown) starts to run.
+/// The attack MovementController.Punch makes as a child of the player (atkNum: 0 side, 1 side in the
+/// air, 2 falling, 3 up, 4 the extra punch). It hits each player or Breakable it touches once.
 /// </summary>
 public class Punch : MonoBehaviour {
 	public int priority = 1; //a punch does not hit a player whose own punch has a higher priority
@@ -35,9 +33,7 @@ public class Punch : MonoBehaviour {
 			dir = Vector2.up;
 		}
 		transform.localPosition = dir*reach;
-		if(visual != null) {
-			visual.transform.localRotation = Quaternion.Euler(0, 0, Mathf.Atan2(dir.y, dir.x)*Mathf.Rad2Deg);
-		}
+		visual.transform.localRotation = Quaternion.Euler(0, 0, Mathf.Atan2(dir.y, dir.x)*Mathf.Rad2Deg);
 
 		//the cooldown only runs once the punch is gone; after the falling attack it also waits for the landing
 		owner.SetAttackTimer(owner.punchCooldown, atkNum == 2);
@@ -57,13 +53,9 @@ public class Punch : MonoBehaviour {
 		HitObject(other.gameObject);
 	}
 
-	void OnTriggerStay(Collider other) {
-		HitObject(other.gameObject);
-	}
-
 	//only the machine that controls the attacker decides hits; the hit itself reaches the others
 	private void HitObject(GameObject other) {
-		if(owner == null || owner.GetIsRemote() || alreadyHit.Contains(other)) {
+		if(owner.GetIsRemote() || alreadyHit.Contains(other)) {
 			return;
 		}
 		MovementController player = other.GetComponent<MovementController>();
@@ -76,9 +68,7 @@ public class Punch : MonoBehaviour {
 			float side = other.transform.position.x == owner.transform.position.x ? owner.GetLookingRight() : Mathf.Sign(other.transform.position.x - owner.transform.position.x);
 			//the code is per attacker and attack, so the same attack can't stun twice in one invulnerability
 			if(player.Hit(stunTimes[atkNum], new Vector2(hitForces[atkNum].x*side, hitForces[atkNum].y), owner.playerNum*6 + atkNum)) {
-				if(particle != null) {
-					Instantiate(particle, other.transform.position - Vector3.forward*5.5f, Quaternion.identity);
-				}
+				Instantiate(particle, other.transform.position - Vector3.forward*5.5f, Quaternion.identity);
 				player.Freeze(hitStop, true);
 				owner.Freeze(hitStop, true);
 			}

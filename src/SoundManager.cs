@@ -20,9 +20,6 @@ public static class SoundManager {
 	/// </summary>
 	public static void Play(string path, bool isPlayer = false, float pitch = 1.0f, bool unique = false) {
 		AudioClip clip = Resources.Load<AudioClip>(path);
-		if (clip == null) {
-			return;
-		}
 		AudioSource source = null;
 		foreach (AudioSource effect in Effects()) {
 			if (effect.isPlaying && effect.clip == clip && unique) {
@@ -57,9 +54,7 @@ public static class SoundManager {
 		if (voices[player] == null) {
 			voices[player] = Speaker().AddComponent<AudioSource>();
 		}
-		if (clip != null) {
-			Start(voices[player], clip, true, 1.0f);
-		}
+		Start(voices[player], clip, true, 1.0f);
 		return voices[player];
 	}
 

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// The start countdown of a level: startingTimer counts down from its inspector value, the race is
-/// on at 0, and at -1 (one second of "go" later) the start is over and it stops counting.
+/// The start countdown of a level: the race is on at 0, and it stops at -1.
 /// </summary>
 public class StartingGrid : MonoBehaviour
 {

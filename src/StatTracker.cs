@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 
 /// <summary>
-/// The player's lifetime stats, kept through SaveManager. Each change is checked against the
-/// achievements that watch that stat.
+/// The player's lifetime stats; each change is checked against the achievements that watch it.
 /// </summary>
 public static class StatTracker {
 	[System.Serializable]
@@ -50,13 +49,11 @@ public static class StatTracker {
 	}
 
 	/// <summary>
-	/// Stores the stats, the achievements and what they unlock, then saves: at once if forced,
-	/// else when SaveManager next finds a save due.
+	/// Stores the stats, the achievements and what they unlock, then saves.
 	/// </summary>
 	public static void SaveStats(bool forceSave) {
 		SaveManager.SaveStatArray(Stats().ToArray());
-		// Before AchievementTracker.Init there is nothing to store, and an empty list would
-		// overwrite the saved flags.
+		// Before AchievementTracker.Init an empty list would overwrite the saved flags.
 		if (AchievementTracker.achievements.Length > 0) {
 			AchievementTracker.SaveAchievements();
 			AchievementTracker.CheckAllUnlocks();

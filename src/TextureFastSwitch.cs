@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Flips its renderer's texture through a list at a fast fixed rate, for flickering effects such as the
-/// electrified player.
+/// Flips its renderer's texture through a list at a fast fixed rate (the electrified player).
 /// </summary>
 public class TextureFastSwitch : MonoBehaviour {
 	public Texture[] textures = new Texture[0];

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Holds its level at its own time scale every frame, until blocked (the level transition blocks
-/// it for its slow-motion beat).
+/// Holds its level at its own time scale every frame, unless blocked.
 /// </summary>
 public class TimeOverride : MonoBehaviour
 {

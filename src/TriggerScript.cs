@@ -1,9 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// A switch zone: while a player stands in its trigger collider the targets are on, and they go
-/// off when the last player leaves. Online, a local switch is also sent through the level's
-/// NetworkAide, which replays it here on the other clients by index.
+/// A switch zone: the targets are on while a player stands in it; online, switches go through NetworkAide.
 /// </summary>
 public class TriggerScript : MonoBehaviour
 {

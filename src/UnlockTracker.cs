@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// What the player has unlocked (kept in the save file) and the downloadable content owned.
-/// Nothing in the game buys or grants content, so dlcs starts empty.
+/// What the player has unlocked and the downloadable content owned (none: nothing grants it).
 /// </summary>
 public static class UnlockTracker {
 	public static List<DownloadableContent> dlcs = new List<DownloadableContent>();

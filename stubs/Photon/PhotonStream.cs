@@ -14,8 +14,6 @@ public class PhotonStream {
 	public bool isWriting { get; private set; }
 	public void SendNext(object obj) { data.Add(obj); }
 	public object ReceiveNext() { return data[readIndex++]; }
-	/// <summary>All the values the stream holds, in order.</summary>
-	public object[] ToArray() { return data.ToArray(); }
 }
 
 public struct PhotonMessageInfo { }

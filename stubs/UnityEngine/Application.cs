@@ -3,15 +3,10 @@ using System;
 using System.IO;
 
 namespace UnityEngine {
-	public enum RuntimePlatform { LinuxPlayer = 13 }
-
 	public static class Application {
 		public static int loadedLevel { get; internal set; }
 		public static string loadedLevelName { get; internal set; } = "";
 		public static int levelCount { get { return EngineHost.sceneNames.Count; } }
-		public static bool isLoadingLevel { get { return EngineHost.pendingLevel >= 0 || EngineHost.pendingAsync != null; } }
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-		public static bool isEditor { get { return false; } }
 		public static string persistentDataPath {
 			get {
 				string path = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
@@ -34,6 +29,5 @@ namespace UnityEngine {
 		public static void Quit() { EngineHost.quitRequested = true; }
 		/// <summary>This stand-in is no licensed engine: the answer is always no.</summary>
 		public static bool HasProLicense() { return false; }
-		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
 	}
 }

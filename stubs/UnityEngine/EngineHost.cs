@@ -233,32 +233,6 @@ namespace UnityEngine {
 			}
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, object which) {
-			foreach (Coroutine co in coroutines.ToArray()) {
-				if (co.owner != owner) continue;
-				object bottom = co.stack.Count > 0 ? co.stack.ToArray()[co.stack.Count - 1] : null;
-				string label = bottom is NamedRoutine n ? n.label : bottom?.GetType().Name ?? "";
-				if (which == null || which == bottom || (which is string s && (label.StartsWith(s) || label.Contains("<" + s + ">")))) { co.done = true; coroutines.Remove(co); }
-			}
-		}
-		internal static bool HasCoroutine(MonoBehaviour owner, string label) {
-			return coroutines.Exists(co => co.owner == owner && !co.done && co.stack.Count > 0 && co.stack.ToArray()[co.stack.Count - 1] is NamedRoutine n && n.label == label);
-		}
-
-		class NamedRoutine : IEnumerator {
-			public string label; public IEnumerator inner;
-			public object Current { get { return inner.Current; } }
-			public bool MoveNext() { return inner.MoveNext(); }
-			public void Reset() { }
-		}
-		internal static IEnumerator Invoker(MonoBehaviour owner, string method, float delay, float repeat) {
-			return new NamedRoutine { label = "Invoke:" + method, inner = InvokeLoop(owner, method, delay, repeat) };
-		}
-		static IEnumerator InvokeLoop(MonoBehaviour owner, string method, float delay, float repeat) {
-			if (delay > 0) yield return new WaitForSeconds(delay);
-			do { Call(owner, method, null); if (repeat > 0) yield return new WaitForSeconds(repeat); } while (repeat > 0);
-		}
-
 		// Destroying.
 		internal static void ScheduleDestroy(Object obj, float delay) { pendingDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + delay)); }
 

@@ -7,21 +7,17 @@ using System.Collections.Generic;
 namespace UnityEngine {
 	[Flags]
 	public enum RigidbodyConstraints {
-		None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14,
-		FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126
+		FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotation = 112, FreezeAll = 126
 	}
 
 	public class Rigidbody : Component {
-		public Vector3 velocity, angularVelocity;
-		public float mass = 1f, drag, angularDrag = 0.05f;
+		public Vector3 velocity;
+		public float drag;
 		public bool useGravity = true, isKinematic;
 		public RigidbodyConstraints constraints;
 		[NonSerialized] bool sleeping;
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public void MovePosition(Vector3 target) { transform.position = target; sleeping = false; }
 		public void MoveRotation(Quaternion rot) { transform.rotation = rot; sleeping = false; }
-		public void AddForce(Vector3 force) { velocity += force / mass; sleeping = false; }
 		public bool IsSleeping() { return sleeping; }
 		public void WakeUp() { sleeping = false; }
 		internal void Step(float dt) {
@@ -38,8 +34,7 @@ namespace UnityEngine {
 	}
 
 	public class Joint : Component {
-		public Rigidbody connectedBody;
-		public Vector3 anchor, connectedAnchor;
+		public Vector3 connectedAnchor;
 	}
 
 	public class Collider : Component {
@@ -96,16 +91,13 @@ namespace UnityEngine {
 	}
 
 	public struct ContactPoint {
-		public Vector3 point, normal;
-		public Collider thisCollider, otherCollider;
+		public Vector3 normal;
 	}
 
 	public class Collision {
 		public Collider collider;
 		public ContactPoint[] contacts = new ContactPoint[0];
-		public Vector3 relativeVelocity;
 		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
 		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 
@@ -116,8 +108,6 @@ namespace UnityEngine {
 		public static implicit operator int(LayerMask mask) { return mask.value; }
 		public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
 		public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
-		public static int GetMask(params string[] layerNames) { int m = 0; foreach (string n in layerNames) if (NameToLayer(n) >= 0) m |= 1 << NameToLayer(n); return m; }
 	}
 
 	public static class Physics {
@@ -167,9 +157,6 @@ namespace UnityEngine {
 		}
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
 			return Cast(origin, 0, direction, out hitInfo, maxDistance, layerMask);
-		}
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
-			return Cast(origin, 0, direction, out _, maxDistance, layerMask);
 		}
 		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) {
 			return Cast(origin, radius, direction, out hitInfo, maxDistance, layerMask);

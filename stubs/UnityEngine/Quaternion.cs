@@ -20,7 +20,6 @@ namespace UnityEngine
         public Vector3 eulerAngles
         {
             get { return MakePositive(ToEulerRad(this) * Mathf.Rad2Deg); }
-            set { this = Euler(value); }
         }
 
         public static Quaternion Euler(float x, float y, float z)
@@ -47,8 +46,6 @@ namespace UnityEngine
             return new Quaternion(s * axis.x, s * axis.y, s * axis.z, (float)Math.Cos(half));
         }
 
-        public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
-
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
             float mag = forward.magnitude;
@@ -70,55 +67,10 @@ namespace UnityEngine
 
         public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = Math.Min(Math.Abs(Dot(a, b)), 1.0F);
-            return dot > 1.0F - kEpsilon ? 0.0F : (float)Math.Acos(dot) * 2.0F * Mathf.Rad2Deg;
-        }
-
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            if (Dot(a, b) < 0F) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-            return Normalized(new Quaternion(a.x + t * (b.x - a.x), a.y + t * (b.y - a.y), a.z + t * (b.z - a.z), a.w + t * (b.w - a.w)));
-        }
-
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpCore(a, b, Mathf.Clamp01(t)); }
-
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            if (angle == 0.0F) return to;
-            return SlerpCore(from, to, Math.Min(1.0F, maxDegreesDelta / angle));
-        }
-
-        static Quaternion SlerpCore(Quaternion a, Quaternion b, float t)
-        {
-            float dot = Dot(a, b);
-            if (dot < 0F)
-            {
-                dot = -dot;
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-            }
-            if (dot >= 0.95F)
-                return Normalized(new Quaternion(a.x + t * (b.x - a.x), a.y + t * (b.y - a.y), a.z + t * (b.z - a.z), a.w + t * (b.w - a.w)));
-            float angle = (float)Math.Acos(dot);
-            float inv = 1F / (float)Math.Sin(angle);
-            float sa = (float)Math.Sin(angle * (1F - t)), sb = (float)Math.Sin(angle * t);
-            return new Quaternion((a.x * sa + b.x * sb) * inv, (a.y * sa + b.y * sb) * inv, (a.z * sa + b.z * sb) * inv, (a.w * sa + b.w * sb) * inv);
-        }
-
         static Quaternion Normalized(Quaternion q)
         {
             float mag = (float)Math.Sqrt(Dot(q, q));
             return new Quaternion(q.x / mag, q.y / mag, q.z / mag, q.w / mag);
-        }
-
-        public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
-        {
-            float fromMag = fromDirection.magnitude, toMag = toDirection.magnitude;
-            if (fromMag < Vector3.kEpsilon || toMag < Vector3.kEpsilon) return identity;
-            return FromToRotationCore(fromDirection / fromMag, toDirection / toMag);
         }
 
         // The engine's from-to rotation matrix (Moller-Hughes) for unit vectors, turned into a quaternion.

@@ -6,13 +6,6 @@ namespace UnityEngine
         static int s_Seed = System.Environment.TickCount;
         static System.Random s_Rng = new System.Random(s_Seed);
 
-        // Setting it restarts the sequence, so the same seed gives the same numbers.
-        public static int seed
-        {
-            get { return s_Seed; }
-            set { s_Seed = value; s_Rng = new System.Random(value); }
-        }
-
         // 0..1, both ends included.
         public static float value { get { return s_Rng.Next(0x800000) * (1.0F / 8388607.0F); } }
 

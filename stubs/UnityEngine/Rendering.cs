@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public class Texture : Object { public int width, height; }
+	public class Texture : Object { }
 	public class Texture2D : Texture { }
 	public class MovieTexture : Texture {
 		public AudioClip audioClip;
@@ -13,9 +13,8 @@ namespace UnityEngine {
 		public bool isPlaying { get { return playing; } }
 		public void Play() { playing = true; }
 		public void Stop() { playing = false; }
-		public void Pause() { playing = false; }
 	}
-	public class Sprite : Object { public Texture2D texture; }
+	public class Sprite : Object { }
 	public class Font : Object { }
 
 	public class Material : Object {
@@ -24,8 +23,6 @@ namespace UnityEngine {
 		readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>(), scales = new Dictionary<string, Vector2>();
 		public Material() { }
 		public Material(Material source) { color = source.color; mainTexture = source.mainTexture; name = source.name; }
-		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 		public Vector2 GetTextureOffset(string property) { return offsets.TryGetValue(property, out Vector2 v) ? v : Vector2.zero; }
 		public void SetTextureOffset(string property, Vector2 offset) { offsets[property] = offset; }
 		public Vector2 GetTextureScale(string property) { return scales.TryGetValue(property, out Vector2 v) ? v : Vector2.one; }
@@ -36,53 +33,40 @@ namespace UnityEngine {
 		public bool enabled = true;
 		public Material sharedMaterial = new Material();
 		[NonSerialized] bool ownMaterial;
-		public int sortingOrder;
-		public string sortingLayerName = "Default";
 		/// <summary>As in the engine, the first use gives this renderer its own copy of the shared material.</summary>
 		public Material material {
 			get { if (!ownMaterial) { sharedMaterial = new Material(sharedMaterial); ownMaterial = true; } return sharedMaterial; }
-			set { sharedMaterial = value; ownMaterial = true; }
 		}
-		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 	}
 	public class MeshRenderer : Renderer { }
 	public class SpriteRenderer : Renderer {
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
 	}
-	public class TrailRenderer : Renderer { public float time = 5f, startWidth = 1f, endWidth = 1f; }
+	public class TrailRenderer : Renderer { }
 	public class LineRenderer : Renderer {
 		public Color startColor = Color.white, endColor = Color.white;
 		public Vector3[] positions = new Vector3[2];
 		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
 		public void SetVertexCount(int count) { Array.Resize(ref positions, count); }
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-		public void SetWidth(float start, float end) { }
 	}
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum TextAlignment { Left, Center, Right }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+	public enum TextAnchor { MiddleCenter = 4 }
+	public enum FontStyle { Bold = 1 }
 	public class TextMesh : Component {
 		public string text = "";
 		public Color color = Color.white;
 		public int fontSize;
-		public float characterSize = 1f;
 		public TextAnchor anchor;
-		public TextAlignment alignment;
-		public Font font;
 	}
 
 	public class ParticleSystem : Component {
 		public Color startColor = Color.white;
-		public float startSize = 1f, startLifetime = 5f, startSpeed = 5f;
-		public bool enableEmission = true, loop = true;
-		[NonSerialized] bool playing;
-		public bool isPlaying { get { return playing; } }
-		public void Play() { playing = true; }
-		public void Stop() { playing = false; }
-		public void Clear() { }
+		public float startSize = 1f;
+		public bool enableEmission = true;
+		public void Play() { }
+		public void Stop() { }
 	}
 
 	public class Animator : Behaviour {
@@ -95,15 +79,11 @@ namespace UnityEngine {
 		public void SetInteger(string name, int value) { parameters[name] = value; }
 		public int GetInteger(string name) { return parameters.TryGetValue(name, out object v) ? (int)v : 0; }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
-		public float GetFloat(string name) { return parameters.TryGetValue(name, out object v) ? (float)v : 0f; }
 		public void SetTrigger(string name) { triggers.Add(name); parameters[name] = true; }
-		public void ResetTrigger(string name) { parameters.Remove(name); }
 	}
 
 	public class Camera : Behaviour {
-		public float orthographicSize = 5f, fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f;
-		public bool orthographic = true;
-		public Color backgroundColor = Color.black;
+		public float orthographicSize = 5f;
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public static Camera main {
 			get {
@@ -137,7 +117,6 @@ namespace UnityEngine {
 		public static int width = 1280, height = 720;
 		public static bool fullScreen;
 		public static Resolution[] resolutions { get { return (Resolution[])modes.Clone(); } }
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
 		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
 		internal static void Reset() { SetResolution(1280, 720, false); QualitySettings.SetQualityLevel(5); QualitySettings.vSyncCount = 1; }
 	}
@@ -161,6 +140,5 @@ namespace UnityEngine {
 		/// <summary>The labels drawn this frame, as the stand-in's record of what the GUI shows.</summary>
 		public static readonly List<string> labels = new List<string>();
 		public static void Label(Rect position, string text, GUIStyle style) { labels.Add(text); }
-		public static void Label(Rect position, string text) { labels.Add(text); }
 	}
 }

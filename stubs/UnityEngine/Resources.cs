@@ -15,6 +15,5 @@ namespace UnityEngine {
 			EngineHost.assets[path] = blank;
 			return blank;
 		}
-		public static AsyncOperation UnloadUnusedAssets() { AsyncOperation op = new AsyncOperation(); op.Done(); return op; }
 	}
 }

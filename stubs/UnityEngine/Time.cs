@@ -2,7 +2,7 @@
 namespace UnityEngine {
 	public static class Time {
 		public static float deltaTime, unscaledDeltaTime, time, unscaledTime, realtimeSinceStartup, timeSinceLevelLoad;
-		public static float fixedDeltaTime = 0.02f, timeScale = 1f, maximumDeltaTime = 0.3333333f;
+		public static float fixedDeltaTime = 0.02f, timeScale = 1f;
 		public static int frameCount;
 		internal static void BeginFrame(float dt) {
 			unscaledDeltaTime = dt;

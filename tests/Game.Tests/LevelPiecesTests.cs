@@ -53,7 +53,7 @@ public class LevelPiecesTests : World {
 		Assert.True(crate.Hit(1, 0, 0));
 		EngineHost.Frame();
 		Assert.False(crate);
-		Assert.Equal(1, counter.playerCounts[0]);
+		Assert.Equal(1, counter.count);
 		Assert.Equal(broken + 1, StatTracker.GetStat("numBreakables"));
 	}
 
