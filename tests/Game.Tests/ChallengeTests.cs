@@ -1,26 +1,20 @@
-using System;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 public class ChallengeTests : World {
 	public ChallengeTests() {
 		ChallengeMenu.ClearStatics();
 		ChallengeMenu.mainPlayer = 0;
-		InputParser.pause = false;
 		EngineHost.RegisterScene("MenuChallenge", Map);
 		EngineHost.RegisterScene("Loading", Scenes.Loading);
 		EngineHost.RegisterScene("Level", () => { });
 		EngineHost.RegisterScene("MenuCharacterSelect", () => { });
-		EngineHost.Build(() => Scenes.GameManagerObject());
+		Manager();
 	}
 
 	// The map: 12x12 cells named by coord, all leading to "Level", only (0,0) open; the centre cell; the panel.
 	static void Map() {
-		GameObject camera = new GameObject("_GridCamera");
-		camera.tag = "MainCamera";
-		camera.AddComponent<Camera>().orthographicSize = 6.5f;
-		camera.transform.localPosition = new Vector3(0, -3, -10);
+		MainCamera(new Vector3(0, -3, -10), "_GridCamera").orthographicSize = 6.5f;
 		ChallengeMenu menu = Make<ChallengeMenu>("ChallengeMenu");
 		menu.cursorSpeed = 0.25f;
 		Make<Animator>("Cursor").transform.parent = menu.transform;
@@ -52,15 +46,6 @@ public class ChallengeTests : World {
 	static Challenge Find(int x, int y) { return GameObject.Find("Cell " + x + "," + y).GetComponent<Challenge>(); }
 	static ChallengeMenu Menu() { return Object.FindObjectOfType<ChallengeMenu>(); }
 	static string Shown() { return Menu().display.nameText.text; }
-
-	static bool Playing(string clip) {
-		return Array.Exists(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip.name == clip);
-	}
-
-	static void Until(Func<bool> done) {
-		for (int i = 0; i < 1200 && !done(); i++) EngineHost.Frame();
-		Assert.True(done());
-	}
 
 	// Opens the map; the intro is skipped unless this is the first visit.
 	static void Enter(bool firstVisit = false) {

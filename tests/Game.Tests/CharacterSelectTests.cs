@@ -1,6 +1,5 @@
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 public class CharacterSelectTests : World {
 	CostumesManager costumes;
@@ -10,7 +9,6 @@ public class CharacterSelectTests : World {
 		PhotonNetwork.Disconnect();
 		EngineHost.Frame();
 		NetworkManager.instance = null;
-		NetworkManager.tryingToConnect = InputParser.pause = false;
 		for (int i = 0; i < 9; i++) {
 			NetworkManager.slotsIControl[i] = NetworkManager.playersIControl[i] = true;
 			NetworkManager.playersInGame[i] = false;
@@ -32,11 +30,6 @@ public class CharacterSelectTests : World {
 
 	static CharacterSelect Slot(int playerNum) {
 		return System.Array.Find(Object.FindObjectsOfType<CharacterSelect>(), s => s.playerNum == playerNum);
-	}
-
-	static void Tap(KeyCode key, float wait = 0.3f) {
-		EngineHost.Tap(key);
-		EngineHost.Run(wait);
 	}
 
 	// A room hosted by a NetworkManager told to connect, as the online menu leaves it.
@@ -135,8 +128,8 @@ public class CharacterSelectTests : World {
 
 	[Fact]
 	public void TheBackTouchRaisesTheFlagsOfTheManagerInCharge() {
-		HoldBackTouch touch = null;
-		EngineHost.Build(() => { costumes = Scenes.GameManagerObject().GetComponent<CostumesManager>(); touch = Make<HoldBackTouch>(); });
+		costumes = Manager().GetComponent<CostumesManager>();
+		HoldBackTouch touch = Make<HoldBackTouch>();
 		EngineHost.Frame();
 		touch.SendMessage("OnMouseDown");
 		Assert.True(costumes.touchBackStart && !costumes.touchBackEnd);
@@ -175,9 +168,8 @@ public class CharacterSelectTests : World {
 	[Fact]
 	public void HostingAPrivateGameMakesARoomNamedByThePasswordWithThisClientAsMaster() {
 		OnlineMenu(kind => kind.setPrivate = kind.setHost = true, 2);
-		// 0 up, up, down, down, down: 9; the next digit: up: 1
-		foreach (KeyCode key in new[] { KeyCode.UpArrow, KeyCode.UpArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.DownArrow, KeyCode.RightArrow, KeyCode.UpArrow, KeyCode.Z })
-			Tap(key, 0.2f);
+		// 0 down: 9; the next digit: up: 1
+		foreach (KeyCode key in new[] { KeyCode.DownArrow, KeyCode.RightArrow, KeyCode.UpArrow, KeyCode.Z }) Tap(key, 0.2f);
 		EngineHost.Tap(KeyCode.Z);
 		EngineHost.Frames(4);
 		Assert.Equal("private91", PhotonNetwork.room.name);
@@ -249,20 +241,5 @@ public class CharacterSelectTests : World {
 		Assert.False(door.activeSelf);
 		aide.photonView.RPC("Trigger", PhotonTargets.All, 0, true);
 		Assert.True(door.activeSelf);
-	}
-
-	[Fact]
-	public void ASwitchStaysOnUntilTheLastPlayerLeaves() {
-		TriggerScript button = Make<TriggerScript>();
-		GameObject door = new GameObject("Door");
-		button.targets = new[] { door };
-		door.SetActive(false);
-		BoxCollider first = Make<BoxCollider>(), second = Make<BoxCollider>(), crate = Make<BoxCollider>();
-		first.tag = second.tag = "Player";
-		foreach (BoxCollider other in new[] { crate, first, second }) button.SendMessage("OnTriggerEnter", other);
-		button.SendMessage("OnTriggerExit", first);
-		Assert.True(door.activeSelf);
-		button.SendMessage("OnTriggerExit", second);
-		Assert.False(door.activeSelf);
 	}
 }

@@ -4,27 +4,6 @@ using UnityEngine;
 using Xunit;
 
 public class LevelFlowTests : World {
-	public LevelFlowTests() {
-		NetworkManager.tryingToConnect = false;
-		InputParser.pause = false;
-	}
-
-	static GameManager Manager() {
-		GameObject go = null;
-		EngineHost.Build(() => go = Scenes.GameManagerObject());
-		return go.GetComponent<GameManager>();
-	}
-
-	//the example's run level, loaded with these slots ready: it is awake, its Start still to come
-	static GameManager RunLevel(params int[] ready) {
-		Scenes.Register();
-		GameManager game = Manager();
-		foreach (int slot in ready) game.GetComponent<CostumesManager>().SetReadyPlayers(slot, true);
-		Application.LoadLevel(Scenes.RunLevelScene);
-		EngineHost.Frame();
-		return game;
-	}
-
 	static Collider Touch(string tag, int playerNum = 0) {
 		return EngineHost.BuildAsset(() => {
 			GameObject player = new GameObject(tag);
@@ -41,13 +20,6 @@ public class LevelFlowTests : World {
 		timer.timerRenderer = Make<SpriteRenderer>("Digits").gameObject.AddComponent<TimerRenderer>();
 		timer.timerRenderer.usingSprites = false;
 		return timer;
-	}
-
-	static Camera MainCamera(Vector3 position) {
-		Camera camera = Make<Camera>("Main Camera");
-		camera.tag = "MainCamera";
-		camera.transform.position = position;
-		return camera;
 	}
 
 	[Fact]
@@ -114,7 +86,8 @@ public class LevelFlowTests : World {
 
 	[Fact]
 	public void TheRoundTimerRunsOutThenStartsOneTransitionToTheNextLevel() {
-		GameManager game = RunLevel();
+		RunLevel();
+		GameManager game = GameManager.instance;
 		game.GeneratePlayList(new[] { Scenes.RunLevelScene, Scenes.CharacterSelectScene }, false, false);
 		game.GetNextLevel();
 		EngineHost.Build(() => Countdown(0.5f));
@@ -127,31 +100,28 @@ public class LevelFlowTests : World {
 
 	[Fact]
 	public void ReadyPlayersSpawnOnDifferentSpawnPoints() {
-		GameManager game = RunLevel(0, 2, 3, 5);
-		GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
-		Assert.Equal(new[] { 0, 2, 3, 5 }, players.Select(p => p.GetComponent<MovementController>().playerNum).OrderBy(n => n));
+		MovementController[] players = RunLevel(0, 2, 3, 5);
+		Assert.Equal(new[] { 0, 2, 3, 5 }, players.Select(p => p.playerNum));
 		Vector3[] spawns = GameObject.FindGameObjectsWithTag("Spawnpoint").Select(s => s.transform.position).ToArray();
 		Assert.Equal(spawns.OrderBy(p => p.x), players.Select(p => p.transform.position).OrderBy(p => p.x));
-		Assert.Equal(4, game.checkRemainingPlayers());
+		Assert.Equal(4, GameManager.instance.checkRemainingPlayers());
 	}
 
 	[Fact]
 	public void APlayerFarOutsideTheCameraIsKilledAndTheLastOneStandingScores() {
-		GameManager game = RunLevel(0, 1);
+		MovementController loser = RunLevel(0, 1)[1];
 		Object.FindObjectOfType<StartingGrid>().startingTimer = -1;
-		GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
-		GameObject loser = players.First(p => p.GetComponent<MovementController>().playerNum == 1);
 		loser.transform.position = new Vector3(-40, 1.5f, 0);
 		EngineHost.Frames(2);
 		Assert.False(loser);
-		Assert.False(game.playersAlive[1]);
-		Assert.Equal(1, game.getScore(0));
+		Assert.False(GameManager.instance.playersAlive[1]);
+		Assert.Equal(1, GameManager.instance.getScore(0));
 		Assert.Equal(0, LevelTransition.instance.playerNumber);
 	}
 
 	[Fact]
 	public void BackgroundPanelsChangeColourEverySwitchRateNeverTwiceTheSame() {
-		GameManager game = RunLevel();
+		RunLevel();
 		Object.FindObjectOfType<LevelManager>().switchRate = 0.1f;
 		List<BackPlane> panels = new List<BackPlane>();
 		List<float> times = new List<float>();
@@ -164,7 +134,7 @@ public class LevelFlowTests : World {
 		for (int i = 1; i < panels.Count; i++) {
 			Assert.NotEqual(panels[i - 1].backNumber, panels[i].backNumber);
 			Assert.InRange(times[i] - times[i - 1], 0.099f, 0.1f + 1.01f / 60);
-			Assert.Equal(game.getColor(panels[i].backNumber, ColourPalette.shuffle), panels[i].GetComponent<SpriteRenderer>().color);
+			Assert.Equal(GameManager.instance.getColor(panels[i].backNumber, ColourPalette.shuffle), panels[i].GetComponent<SpriteRenderer>().color);
 		}
 	}
 

@@ -37,7 +37,7 @@ public class LevelPiecesTests : World {
 
 	[Fact]
 	public void ABreakableBouncesALandingPlayerLosesHealthPerHitAndGoesAtZeroWithItsCounterAndStats() {
-		MovementController player = PlayerTests.RunLevel(1)[0];
+		MovementController player = RunLevel(0)[0];
 		Counter counter = Piece<Counter>(Vector3.zero);
 		Breakable crate = Piece<Breakable>(player.transform.position - new Vector3(0, 1.5f, 0), b => {
 			b.gameObject.AddComponent<BoxCollider>();
@@ -59,7 +59,7 @@ public class LevelPiecesTests : World {
 
 	[Fact]
 	public void AColourPlatformIsSolidUnlessThePanelBehindHasItsColour() {
-		PlayerTests.RunLevel(0);
+		RunLevel();
 		BackPlane panel = Panel(1);
 		Collider platform = ColourPlatform(new Vector3(-3, 3, 0), 2).GetComponent<Collider>();
 		EngineHost.Frames(3);
@@ -71,7 +71,7 @@ public class LevelPiecesTests : World {
 
 	[Fact]
 	public void APlayerJumpsUpThroughAColourPlatformAndLandsOnIt() {
-		MovementController player = PlayerTests.RunLevel(1)[0];
+		MovementController player = RunLevel(0)[0];
 		Panel(1);
 		Collider platform = ColourPlatform(new Vector3(player.transform.position.x, 3, 0), 2).GetComponent<Collider>();
 		EngineHost.Frames(20); //on the ground
@@ -87,7 +87,7 @@ public class LevelPiecesTests : World {
 
 	[Fact]
 	public void ALaserStunsAPlayerInItsBeamUnlessThePanelBehindHasItsColour() {
-		MovementController player = PlayerTests.RunLevel(1)[0];
+		MovementController player = RunLevel(0)[0];
 		BackPlane panel = Panel(2, 6); //the laser looks for it from 4 in front of what it hits
 		Piece<Laser>(player.transform.position - new Vector3(5, 0, 0), laser => {
 			laser.transform.rotation = Quaternion.Euler(0, 0, -90); //the beam goes along its up, here to the right
@@ -103,7 +103,7 @@ public class LevelPiecesTests : World {
 
 	[Fact]
 	public void APlayerWhoEntersAPortalComesOutAtTheExitWhenThePanelBehindDiffers() {
-		MovementController player = PlayerTests.RunLevel(1)[0];
+		MovementController player = RunLevel(0)[0];
 		BackPlane panel = Panel(2);
 		Transform exit = Piece<Transform>(new Vector3(5, 8, 0));
 		Portal portal = ColourPlatform(player.transform.position, 2, true).gameObject.AddComponent<Portal>();
@@ -119,7 +119,8 @@ public class LevelPiecesTests : World {
 
 	[Fact]
 	public void APrefabSpawnerSpawnsOnItsTimerWithTheNextColour() {
-		EngineHost.Build(() => { Scenes.GameManagerObject(); Piece<Camera>(new Vector3(0, 0, -20)).tag = "MainCamera"; });
+		Manager();
+		MainCamera(new Vector3(0, 0, -20));
 		GameObject block = EngineHost.BuildAsset(() => ColourPlatform(Vector3.zero, -1).gameObject);
 		Piece<PrefabSpawner>(new Vector3(0, 6, 0), spawner => {
 			spawner.prefab = block;
@@ -140,7 +141,7 @@ public class LevelPiecesTests : World {
 
 	[Fact]
 	public void LightningStunsThePlayersInItsRays() {
-		MovementController[] players = PlayerTests.RunLevel(2);
+		MovementController[] players = RunLevel(0, 1);
 		PowerupsController powerups = GameObject.Find("_LevelManager").GetComponent<PowerupsController>();
 		powerups.electrifiedHueObject = powerups.electrifiedValObject = EngineHost.BuildAsset(() => new GameObject("Electrified"));
 		players[0].transform.position = new Vector3(-4, 1, 0);
@@ -154,7 +155,7 @@ public class LevelPiecesTests : World {
 
 	[Fact]
 	public void ASinkingPlatformSinksUnderAPlayerAndRisesAfter() {
-		MovementController player = PlayerTests.RunLevel(1)[0];
+		MovementController player = RunLevel(0)[0];
 		Transform target = Piece<Transform>(new Vector3(0, 2, 0));
 		SinkOnWeight sink = Piece<SinkOnWeight>(Vector3.zero, s => { s.target = target.gameObject; s.downSpeed = 1; s.upSpeed = 2; });
 		EngineHost.Frame();
@@ -168,7 +169,7 @@ public class LevelPiecesTests : World {
 
 	[Fact]
 	public void AMovingPlatformCarriesItsChildrenAndARidingPlayer() {
-		MovementController player = PlayerTests.RunLevel(1)[0];
+		MovementController player = RunLevel(0)[0];
 		Vector3 start = player.transform.position;
 		Transform lift = null;
 		Piece<TimeMove>(new Vector3(start.x, 0, 0), mover => {
@@ -188,7 +189,7 @@ public class LevelPiecesTests : World {
 
 	[Fact]
 	public void ASpringThrowsWhatTouchesItInItsDirection() {
-		MovementController player = PlayerTests.RunLevel(1)[0];
+		MovementController player = RunLevel(0)[0];
 		SpringJump spring = Piece<SpringJump>(player.transform.position - new Vector3(0, 1, 0), s => {
 			s.transform.rotation = Quaternion.Euler(0, 0, -45);
 			s.isInstant = true; s.useUp = true; s.appliedForce = new Vector3(0, 20, 0);
@@ -241,8 +242,7 @@ public class LevelPiecesTests : World {
 
 	[Fact]
 	public void SaveTheChildrenLetsItsChildGoWhenTheLevelEnds() {
-		EngineHost.RegisterScene("Loading", () => { }); //where the transition goes
-		PlayerTests.RunLevel(0);
+		RunLevel();
 		Transform child = Piece<Transform>(Vector3.zero);
 		SaveTheChildren keeper = Piece<SaveTheChildren>(Vector3.zero, k => { child.parent = k.transform; k.saveChild = child.gameObject; });
 		EngineHost.Run(1);
@@ -250,6 +250,5 @@ public class LevelPiecesTests : World {
 		EngineHost.Run(1.5f); //nobody is left, so the level ends and the transition comes up
 		Assert.NotNull(LevelTransition.instance);
 		Assert.Null(child.parent);
-		InputParser.pause = false; //the transition pauses the input until it is done
 	}
 }

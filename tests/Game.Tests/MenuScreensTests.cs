@@ -18,10 +18,9 @@ public class MenuScreensTests : MenuWorld {
 	[Fact]
 	public void MatchSettingsStepWithinTheirRangesAndThePlayListItemStartsTheGame() {
 		Scenes.Register();
-		GameManager manager = null;
+		GameManager manager = Manager();
+		manager.gameMode = 1;
 		EngineHost.Build(() => {
-			manager = Scenes.GameManagerObject().GetComponent<GameManager>();
-			manager.gameMode = 1;
 			MenuObjectSettings[] rows = Column(Settings.rounds, Settings.difficulty, Settings.palette, Settings.music, Settings.powerups, Settings.playList);
 			MenuObjectRunbow start = Make<MenuObjectRunbow>("Start");
 			start.createPlayList = start.useGameSettings = true; start.playList = new[] { -1 };
@@ -77,7 +76,7 @@ public class MenuScreensTests : MenuWorld {
 		MenuObjectSettings.fun = FunTypes.enabled;
 		MusicManager.SetVolume(SoundManager.sfxVol = 1);
 		ProjectAssets.Register();
-		EngineHost.Build(() => Scenes.GameManagerObject());
+		Manager();
 		Assert.Equal(Language.Japanese, LocalizationDictionary.language);
 		Assert.Equal(FunTypes.maximum, MenuObjectSettings.fun);
 		Assert.Equal(0.9f, MusicManager.GetVolume(), 3);
@@ -89,6 +88,7 @@ public class MenuScreensTests : MenuWorld {
 	[Fact]
 	public void LeavingWithScreenSettingsUnappliedRestoresThem() {
 		EngineHost.Build(() => {
+			Scenes.GameManagerObject();
 			MenuObject leave = Make<MenuObject>("Leave");
 			leave.restoreQualitySettings = true; leave.next = Make<MenuObject>("Options").gameObject;
 			Column(Settings.resolution)[0].down = leave.gameObject;
@@ -104,9 +104,8 @@ public class MenuScreensTests : MenuWorld {
 	[Fact]
 	public void AModeItemStartsTheModesPlayListThroughOneTransition() {
 		Scenes.Register();
-		GameManager manager = null;
+		GameManager manager = Manager();
 		EngineHost.Build(() => {
-			manager = Scenes.GameManagerObject().GetComponent<GameManager>();
 			MenuObjectRunbow run = Make<MenuObjectRunbow>("Run");
 			run.selected = run.activateWithMenuNext = run.createPlayList = true;
 			run.gameMode = 1; run.playList = new[] { -1, -1, -1 };
@@ -116,10 +115,7 @@ public class MenuScreensTests : MenuWorld {
 		Tap(Next);
 		Assert.Equal(1, manager.gameMode);
 		Assert.True(manager.IsAGameRunning());
-		for (int i = 0; i < 300 && Application.loadedLevel != Scenes.RunLevelScene; i++) {
-			EngineHost.Frame();
-		}
-		Assert.Equal(Scenes.RunLevelScene, Application.loadedLevel);
+		Until(() => Application.loadedLevel == Scenes.RunLevelScene);
 		Assert.Equal(transitions + 1, StatTracker.GetStat("numCompleteAll"));
 	}
 
@@ -252,18 +248,13 @@ public class MenuScreensTests : MenuWorld {
 		Assert.True(CustomInput.blockInputs);
 		Assert.Equal(Color.red, menu.inputNames[0].color);
 		KeyCode[] keys = { KeyCode.W, KeyCode.S, KeyCode.A, KeyCode.D, KeyCode.J, KeyCode.K, KeyCode.L, KeyCode.I };
-		foreach (KeyCode key in keys) {
-			EngineHost.Press(key);
-			EngineHost.Frames(2);
-			EngineHost.Release(key);
-			EngineHost.Frames(2);
-		}
+		foreach (KeyCode key in keys) PressAndRelease(key);
 		EngineHost.Run(0.3f);
 		Assert.Equal(keys.Select(k => (int)k), Enumerable.Range(0, 8).Select(i => CustomInput.GetKey(0, (CustomInput.InputIndex)i)));
 		Assert.Equal((int)KeyCode.Return, CustomInput.GetKey(0, CustomInput.InputIndex.Start));
 		Assert.Equal("w", menu.keyboardInputs[0].text);
 		Assert.Equal(Color.white, menu.inputNames[0].color);
-		Assert.Equal((int)KeyCode.W, SaveManager.saveFile.customInputCodes[0][0]);
+		Assert.Equal(keys.Append(KeyCode.Return).Select(k => (int)k), SaveManager.saveFile.customInputCodes[0]);
 		Assert.False(CustomInput.blockInputs);
 	}
 }

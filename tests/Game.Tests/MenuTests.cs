@@ -39,21 +39,11 @@ public abstract class MenuWorld : World, System.IDisposable {
 	protected static void Settle() { EngineHost.Run(0.4f); }
 
 	protected static void Tap(params KeyCode[] keys) {
-		foreach (KeyCode key in keys) {
-			EngineHost.Tap(key);
-			EngineHost.Run(0.3f);
-		}
-	}
-
-	protected static bool Playing(string sound) {
-		AudioClip clip = Resources.Load<AudioClip>(sound);
-		return Object.FindObjectsOfType<AudioSource>().Any(s => s.isPlaying && s.clip == clip);
+		foreach (KeyCode key in keys) World.Tap(key);
 	}
 
 	protected static Camera MouseCamera() {
-		Camera camera = Make<Camera>("Main Camera");
-		camera.tag = "MainCamera";
-		camera.transform.position = new Vector3(0, 0, -10);
+		Camera camera = MainCamera(new Vector3(0, 0, -10));
 		camera.gameObject.AddComponent<ClickCheck>();
 		return camera;
 	}
@@ -85,9 +75,9 @@ public class MenuTests : MenuWorld {
 		Settle();
 		Tap(Down);
 		Assert.True(m[4].selected && !m[0].selected);
-		Assert.True(Playing("GUI/MenuDown"));
+		Assert.True(Playing("MenuDown"));
 		Tap(Up);
-		Assert.True(m[0].selected && Playing("GUI/MenuUp"));
+		Assert.True(m[0].selected && Playing("MenuUp"));
 		EngineHost.Press(Right);
 		EngineHost.Run(0.6f);
 		Assert.True(m[1].selected);
@@ -99,12 +89,12 @@ public class MenuTests : MenuWorld {
 		Tap(Left);
 		Assert.True(m[2].selected);
 		Tap(Back);
-		Assert.True(m[0].selected && Playing("GUI/MenuDeselect"));
+		Assert.True(m[0].selected && Playing("MenuDeselect"));
 		Tap(Next);
 		Assert.True(m[0].selected);
 		m[0].galleryItem = "";
 		Tap(Next);
-		Assert.True(m[5].selected && Playing("GUI/MenuSelect"));
+		Assert.True(m[5].selected && Playing("MenuSelect"));
 	}
 
 	[Fact]
@@ -114,7 +104,7 @@ public class MenuTests : MenuWorld {
 		Settle();
 		Tap(Next);
 		Assert.Equal(1, item.activations);
-		Assert.True(Playing("GUI/MenuSelect"));
+		Assert.True(Playing("MenuSelect"));
 		Tap(Next);
 		Assert.Equal(1, item.activations);
 		EngineHost.Run(1f);

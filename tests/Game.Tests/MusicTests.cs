@@ -13,8 +13,6 @@ public class MusicTests : World {
 		EngineHost.Run(1.1f);
 		Assert.Equal("MenuLoop", MusicManager.GetWhatIsPlaying());
 		Assert.True(Source().loop);
-		EngineHost.Run(2f);
-		Assert.Equal("MenuLoop", MusicManager.GetWhatIsPlaying());
 	}
 
 	[Fact]

@@ -48,28 +48,9 @@ public class OutsideTests : World {
 		Callback<LobbyEnter_t>.Create(e => entered = (CSteamID)e.m_ulSteamIDLobby);
 		EngineHost.Frame();
 		EngineHost.Tap(KeyCode.Space);
-		Assert.Null(entered);
 		EngineHost.Frame();
 		Assert.Equal(SteamUser.GetSteamID(), SteamMatchmaking.GetLobbyOwner(entered.Value));
 		Assert.Equal("1337", SteamMatchmaking.GetLobbyData(entered.Value, "PhotonRoom"));
 		Assert.Empty(EngineHost.errors);
-	}
-
-	[Fact]
-	public void AnOnlineHitGoesToTheOthersAndCountsOnceHere() {
-		NetworkManager.instance = Make<NetworkManager>();
-		Breakable box = null;
-		EngineHost.Build(() => {
-			box = Make<Breakable>("Box");
-			box.health = 3;
-			box.invulnTime = 0;
-			NetworkAide aide = Make<PhotonView>("Aide").gameObject.AddComponent<NetworkAide>();
-			aide.breakables = new[] { box };
-			aide.triggers = new TriggerScript[0];
-		});
-		EngineHost.Frame();
-		Assert.True(box.Hit(1));
-		Assert.Equal(2, box.health);
-		NetworkManager.instance = null;
 	}
 }

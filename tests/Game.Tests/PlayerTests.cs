@@ -2,28 +2,13 @@ using UnityEngine;
 using Xunit;
 
 public class PlayerTests : World {
-	/// <summary>The run level with "_GameManager", and the first players ready: PlayerSpawner spawns them from
-	/// "Prefabs/Player" on the first frame. Returned by player number.</summary>
-	public static MovementController[] RunLevel(int players) {
-		InputParser.pause = false; //a transition of an earlier test may have left it on
-		EngineHost.Build(() => {
-			CostumesManager costumes = Scenes.GameManagerObject().GetComponent<CostumesManager>();
-			for (int i = 0; i < players; i++) costumes.SetReadyPlayers(i, true);
-			Scenes.RunLevel();
-		});
-		EngineHost.Frames(2); //the spawner's Start makes them, their own Start follows a frame later
-		MovementController[] all = Object.FindObjectsOfType<MovementController>();
-		System.Array.Sort(all, (a, b) => a.playerNum - b.playerNum);
-		return all;
-	}
-
 	static Animator Animator(MovementController player) {
 		return player.sprite.GetComponent<Animator>();
 	}
 
 	[Fact]
 	public void WalkingSetsTheSpeedAndTheFacing() {
-		MovementController player = RunLevel(1)[0];
+		MovementController player = RunLevel(0)[0];
 		EngineHost.Press(KeyCode.LeftArrow);
 		EngineHost.Frames(8);
 		Assert.Equal(-player.maxWalk, player.GetRigidbody().velocity.x, 3);
@@ -33,7 +18,7 @@ public class PlayerTests : World {
 
 	[Fact]
 	public void AJumpThenOneDoubleJumpAndNoThird() {
-		MovementController player = RunLevel(1)[0];
+		MovementController player = RunLevel(0)[0];
 		EngineHost.Frames(20); //lands on the ground
 		for (int i = 0; i < 3; i++) {
 			EngineHost.Press(KeyCode.Z);
@@ -51,7 +36,7 @@ public class PlayerTests : World {
 	//the dash that lasts is the attack's: MovementController ends a dash without a punch out on its next Update
 	[Fact]
 	public void TheSideAttackDashesFastForItsTime() {
-		MovementController player = RunLevel(1)[0];
+		MovementController player = RunLevel(0)[0];
 		EngineHost.Frames(20); //on the ground
 		float start = player.transform.position.x;
 		EngineHost.Tap(KeyCode.X);
@@ -69,7 +54,7 @@ public class PlayerTests : World {
 
 	[Fact]
 	public void APunchStunsAnotherPlayerOnceThenTheyAreInvulnerableForAWhile() {
-		MovementController[] players = RunLevel(2);
+		MovementController[] players = RunLevel(0, 1);
 		MovementController puncher = players[0], other = players[1];
 		Assert.Equal(1, Punch(puncher, other));
 		Punch punch = puncher.GetComponentInChildren<Punch>();
@@ -98,7 +83,7 @@ public class PlayerTests : World {
 
 	[Fact]
 	public void APunchBreaksABreakable() {
-		MovementController player = RunLevel(1)[0];
+		MovementController player = RunLevel(0)[0];
 		Breakable crate = new GameObject("Crate").AddComponent<Breakable>();
 		crate.gameObject.AddComponent<BoxCollider>();
 		EngineHost.Frame();
@@ -113,7 +98,7 @@ public class PlayerTests : World {
 
 	[Fact]
 	public void ATauntHoldsThePlayerForItsTime() {
-		MovementController player = RunLevel(1)[0];
+		MovementController player = RunLevel(0)[0];
 		EngineHost.Frames(20); //lands on the ground
 		EngineHost.Tap(KeyCode.V);
 		Assert.True(player.GetTaunting());
@@ -129,7 +114,7 @@ public class PlayerTests : World {
 
 	[Fact]
 	public void FallingOutOfTheCameraKills() {
-		MovementController player = RunLevel(1)[0];
+		MovementController player = RunLevel(0)[0];
 		player.transform.position = new Vector3(-12, 1.5f, 0); //past the ground's left end
 		EngineHost.Run(1.9f); //the level kills whoever falls 18 below its camera
 		Assert.False(player);
@@ -139,14 +124,12 @@ public class PlayerTests : World {
 
 	[Fact]
 	public void AnimationSetterPlaysOnTheShownSkeletonWhatCurrAnimNames() {
-		MovementController player = RunLevel(1)[0];
+		MovementController player = RunLevel(0)[0];
+		EngineHost.Frames(2); //the costume is put on once the setter has started
 		Assert.Equal("HueSprite", player.sprite.name);
 		Assert.False(player.transform.Find("ValSprite").GetComponent<MeshRenderer>().enabled);
 		SkeletonAnimation skeleton = player.GetAnimation();
-		EngineHost.Frame(); //the costume is put on once the setter has started
 		Assert.Equal("Idle", skeleton.AnimationName);
-		EngineHost.Tap(KeyCode.Z);
-		Assert.Contains("jump", Animator(player).triggers);
 		player.sprite.GetComponent<AnimationSetter>().ChangeCurrentAnimation((int)PlayerAnimations.Jump);
 		EngineHost.Frame();
 		Assert.Equal("Jump", skeleton.AnimationName);

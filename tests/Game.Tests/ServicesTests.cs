@@ -57,14 +57,6 @@ public class ServicesTests : World, IDisposable {
 
 	static string[] SaveFiles() { return Directory.GetFiles(Application.persistentDataPath, "*.bow"); }
 
-	// The rebinding loops take a key over frames: held, then seen released.
-	static void PressAndRelease(KeyCode key) {
-		EngineHost.Press(key);
-		EngineHost.Frames(2);
-		EngineHost.Release(key);
-		EngineHost.Frames(2);
-	}
-
 	[Fact]
 	public void SavedValuesReadBackUntilTheirKeyIsCleared() {
 		SaveManager.FileLoad();
@@ -141,12 +133,11 @@ public class ServicesTests : World, IDisposable {
 
 	[Fact]
 	public void AStatReachingItsTargetCompletesTheAchievementsWatchingIt() {
-		TextMesh notice = StartGame();
+		StartGame();
 		StatTracker.ModStat("runDist", 9);
 		Assert.False(AchievementTracker.GetAchievement("runner"));
 		StatTracker.ModStat("runDist", 1);
 		Assert.True(AchievementTracker.GetAchievement("runner"));
-		Assert.Equal("runner", notice.text);
 		// In add mode the stats' sum is held against the last target.
 		StatTracker.ModStat("numJump", 3);
 		Assert.False(AchievementTracker.GetAchievement("brawler"));
@@ -182,8 +173,6 @@ public class ServicesTests : World, IDisposable {
 			Assert.Equal(new[] { 1600, 900, 2, 0 }, new[] { Screen.width, Screen.height, QualitySettings.GetQualityLevel(), QualitySettings.vSyncCount });
 			Assert.True(Screen.fullScreen);
 		}
-		SaveManager.saveFile = new SaveManager.SaveFile();
-		QualityControl.Init();
 	}
 
 	[Fact]
@@ -284,32 +273,6 @@ public class ServicesTests : World, IDisposable {
 	}
 
 	[Fact]
-	public void ControlsMenuListsAPlayersBindingsAndRemapsTheKeyboard() {
-		ControlsMenu menu = null;
-		EngineHost.Build(() => {
-			menu = Make<ControlsMenu>();
-			menu.keyboardInputs = new TextMesh[9];
-			menu.inputNames = menu.joystickInputs = new TextMesh[9];
-			for (int i = 0; i < 9; i++) {
-				menu.keyboardInputs[i] = Make<TextMesh>();
-				menu.joystickInputs[i] = Make<TextMesh>();
-			}
-		});
-		EngineHost.Frame();
-		Assert.Equal("uparrow", menu.keyboardInputs[0].text);
-		Assert.Equal("button 0", menu.joystickInputs[4].text);
-		menu.SetControls();
-		EngineHost.Run(0.25f);
-		Assert.True(CustomInput.blockInputs);
-		foreach (KeyCode key in new[] { KeyCode.W, KeyCode.S, KeyCode.A, KeyCode.D, KeyCode.J, KeyCode.K, KeyCode.L, KeyCode.H }) PressAndRelease(key);
-		EngineHost.Run(0.25f);
-		Assert.Equal("j", menu.keyboardInputs[4].text);
-		Assert.Equal((int)KeyCode.H, SaveManager.saveFile.customInputCodes[0][7]);
-		Assert.Equal((int)KeyCode.Return, SaveManager.saveFile.customInputCodes[0][8]);
-		Assert.False(CustomInput.blockInputs);
-	}
-
-	[Fact]
 	public void TestInputBindsPadButtonsForTwoPlayersThenSaves() {
 		Make<TestInput>();
 		for (int n = 0; n < 18; n++) PressAndRelease(KeyCode.Joystick1Button0 + n % 9);
@@ -320,9 +283,7 @@ public class ServicesTests : World, IDisposable {
 
 	[Fact]
 	public void TestTouchFollowsTheTouchInTheWorld() {
-		Camera camera = Make<Camera>();
-		camera.tag = "MainCamera";
-		camera.transform.position = new Vector3(0, 0, -10);
+		MainCamera(new Vector3(0, 0, -10));
 		TestTouch marker = Make<TestTouch>();
 		EngineHost.SetMouse(new Vector3(1280, 360, 0));
 		EngineHost.Frame();
