@@ -21,7 +21,7 @@ public static class CustomInput {
 		(int)KeyCode.UpArrow, (int)KeyCode.DownArrow, (int)KeyCode.LeftArrow, (int)KeyCode.RightArrow,
 		(int)KeyCode.Z, (int)KeyCode.X, (int)KeyCode.C, (int)KeyCode.V, (int)KeyCode.Return
 	};
-	// Pads give their directions as axes, so only the buttons have defaults.
+	// A pad steers with buttons too, but its directions have no default: ControlsMenu and TestInput bind them (CheckControllers).
 	static readonly int[] defaultJoy = { 0, 0, 0, 0,
 		(int)KeyCode.JoystickButton0, (int)KeyCode.JoystickButton1, (int)KeyCode.JoystickButton2,
 		(int)KeyCode.JoystickButton3, (int)KeyCode.JoystickButton7

@@ -12,12 +12,13 @@ public class MicInput : MonoBehaviour {
 
     // Use this for initialization
     void Start () {
-	
+        CheckSampleRate();
+        clip = Microphone.Start(null, true, clipLength, sampleRate);
+        samples = new float[(int)(analysisWindow * sampleRate)];
 	}
 	
 	// Update is called once per frame
 	void Update () {
-        // samples and clip are never assigned in this class, so this path needs them set first.
         if (this.recording) {
             int temp = Microphone.GetPosition(null);
             // Wraps the read position into the looping clip: clipLength * sampleRate = 88200

@@ -26,7 +26,8 @@ namespace UnityEngine {
 		public static AsyncOperation LoadLevelAsync(string name) { return LoadLevelAsync(EngineHost.SceneIndex(name)); }
 		static void Check(int index) { if (index < 0 || index >= levelCount) throw new ArgumentException("Level " + index + " is not in the scene list"); }
 
-		public static void Quit() { EngineHost.quitRequested = true; }
+		/// <summary>As the engine does when it quits, PlayerPrefs are saved.</summary>
+		public static void Quit() { PlayerPrefs.Save(); EngineHost.quitRequested = true; }
 		/// <summary>This stand-in is no licensed engine: the answer is always no.</summary>
 		public static bool HasProLicense() { return false; }
 	}

@@ -1,10 +1,21 @@
-// Stand-in for the engine (Unity): audio sources and clips (nothing is heard), and a microphone with no device.
+// Stand-in for the engine (Unity): audio sources and clips (nothing is heard), and a microphone that records
+// what the host puts into its clip.
 using System;
 
 namespace UnityEngine {
 	public class AudioClip : Object {
 		public int samples = 44100, frequency = 44100;
-		public bool GetData(float[] data, int offsetSamples) { Array.Clear(data, 0, data.Length); return true; }
+		[NonSerialized] float[] sound;
+		// Reads wrap around the clip's end; a clip nobody filled is silent.
+		public bool GetData(float[] data, int offsetSamples) {
+			for (int i = 0; i < data.Length; i++) data[i] = sound != null ? sound[(offsetSamples + i) % samples] : 0;
+			return true;
+		}
+		public bool SetData(float[] data, int offsetSamples) {
+			if (sound == null) sound = new float[samples];
+			for (int i = 0; i < data.Length; i++) sound[(offsetSamples + i) % samples] = data[i];
+			return true;
+		}
 	}
 
 	public class AudioSource : Behaviour {
@@ -28,8 +39,16 @@ namespace UnityEngine {
 		}
 	}
 
+	/// <summary>One device: Start records into a new clip, and the recording head advances with time at the clip's
+	/// frequency, wrapping at its end.</summary>
 	public static class Microphone {
-		public static int GetPosition(string deviceName) { return 0; }
+		internal static AudioClip clip;
+		static float startTime;
+		public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency) {
+			startTime = Time.realtimeSinceStartup;
+			return clip = new AudioClip { samples = lengthSec * frequency, frequency = frequency };
+		}
+		public static int GetPosition(string deviceName) { return clip == null ? 0 : (int)((Time.realtimeSinceStartup - startTime) * clip.frequency) % clip.samples; }
 		public static void GetDeviceCaps(string deviceName, out int minFreq, out int maxFreq) { minFreq = 0; maxFreq = 0; }
 	}
 }

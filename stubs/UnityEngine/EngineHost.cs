@@ -19,6 +19,7 @@ namespace UnityEngine {
 		internal static AsyncOperation pendingAsync;
 		static float fixedAccumulator;
 		static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
+		static GameObject mouseOver, mousePressed;
 
 		public static bool quitRequested;
 		/// <summary>Exceptions thrown by scripts during messages, logged and swallowed as the engine does.</summary>
@@ -32,10 +33,10 @@ namespace UnityEngine {
 			pendingDestroys.Clear();
 			deferred = null; assetDepth = 0;
 			sceneNames.Clear(); sceneBuilders.Clear(); assets.Clear();
-			pendingLevel = -1; pendingAsync = null; fixedAccumulator = 0;
+			pendingLevel = -1; pendingAsync = null; fixedAccumulator = 0; mouseOver = mousePressed = null;
 			quitRequested = false; errors.Clear();
 			Application.loadedLevel = 0; Application.loadedLevelName = "";
-			Time.Reset(); Input.Reset(); PlayerPrefs.Reset(); Physics.Reset(); Screen.Reset();
+			Time.Reset(); Input.Reset(); PlayerPrefs.Reset(); Physics.Reset(); Screen.Reset(); Microphone.clip = null;
 		}
 
 		public static void RegisterScene(string name, Action build) { sceneNames.Add(name); sceneBuilders.Add(build); }
@@ -63,6 +64,10 @@ namespace UnityEngine {
 		public static void Tap(KeyCode key) { Press(key); Frame(); Release(key); }
 		public static void SetMouse(Vector3 screenPosition) { Input.mousePosition = screenPosition; }
 		public static void MouseButton(int button, bool down) { Input.SetKey(KeyCode.Mouse0 + button, down); }
+		/// <summary>Plugs pad 1 to 8 (Joystick1.. buttons) in or out; GetJoystickNames lists it by its number.</summary>
+		public static void PlugPad(int number, bool plugged) { Input.PlugPad(number, plugged); }
+		/// <summary>The clip the microphone records into, which the host fills with what it hears (AudioClip.SetData).</summary>
+		public static AudioClip microphoneClip { get { return Microphone.clip; } }
 
 		public static void Frames(int count) { for (int i = 0; i < count; i++) Frame(); }
 		public static void Run(float seconds) { for (float t = 0; t < seconds; t += 1f / 60f) Frame(); }
@@ -80,6 +85,7 @@ namespace UnityEngine {
 				StepCoroutines(w => w is WaitForFixedUpdate);
 			}
 			Time.deltaTime = frameDelta;
+			SendMouseMessages();
 			ForEachBehaviour(b => { if (b.started) Call(b, "Update", null); });
 			StepCoroutines(w => w == null || (w is WaitForSeconds s && Time.time >= s.until) || (w is Coroutine c && c.done) || (w is AsyncOperation a && a.isDone));
 			foreach (AudioSource source in Object.FindObjectsOfType<AudioSource>()) source.Advance(Time.deltaTime);
@@ -97,6 +103,19 @@ namespace UnityEngine {
 			if (pendingLevel >= 0) { int level = pendingLevel; pendingLevel = -1; LoadNow(level); }
 		}
 
+		// The mouse messages, before Update as in the engine, to the object of the collider under the mouse (the first
+		// hit of a ray from the main camera); OnMouseUp goes to the object where the press began.
+		static void SendMouseMessages() {
+			Camera camera = Camera.main;
+			GameObject under = camera != null && Physics.Raycast(camera.ScreenPointToRay(Input.mousePosition), out RaycastHit hit) ? hit.collider.gameObject : null;
+			if (Input.GetMouseButtonDown(0) && under != null) { mousePressed = under; under.SendMessage("OnMouseDown", null); }
+			else if (!Input.GetMouseButton(0) && mousePressed != null) { GameObject pressed = mousePressed; mousePressed = null; pressed.SendMessage("OnMouseUp", null); }
+			if (mouseOver != null && under != mouseOver) mouseOver.SendMessage("OnMouseExit", null);
+			if (under != null && under != mouseOver) under.SendMessage("OnMouseEnter", null);
+			if (under != null) under.SendMessage("OnMouseOver", null);
+			mouseOver = under;
+		}
+
 		internal static int SceneIndex(string name) {
 			int i = sceneNames.IndexOf(name);
 			if (i < 0) throw new ArgumentException("Scene '" + name + "' is not in the scene list");
@@ -104,13 +123,15 @@ namespace UnityEngine {
 		}
 
 		static void LoadNow(int level) {
+			// The scene the program starts with (loaded into a world where nothing was built yet) gets no OnLevelWasLoaded.
+			bool firstScene = objects.Count == 0 && Application.loadedLevelName == "";
 			foreach (GameObject go in objects.ToArray())
 				if (go.transform.parent == null && !go.persistent) DestroyNow(go);
 			Application.loadedLevel = level;
 			Application.loadedLevelName = sceneNames[level];
 			Time.timeSinceLevelLoad = 0;
 			Build(sceneBuilders[level]);
-			foreach (GameObject go in objects.ToArray())
+			if (!firstScene) foreach (GameObject go in objects.ToArray())
 				if (go.activeInHierarchy) go.SendMessage("OnLevelWasLoaded", level);
 		}
 

@@ -124,20 +124,29 @@ public class CharacterSelectTests : World {
 		Assert.Null(icons.channel.sprite);
 		Tap(KeyCode.Z);
 		Assert.True(sign.enabled);
+		EngineHost.PlugPad(1, true);
+		Tap(KeyCode.Joystick1Button0, 0.6f);
+		ControllerAppearance pad = Slot(1).controllerAppearance[0];
+		Assert.Same(pad.controllerSprites[1], pad.controller.sprite);
+		Assert.Same(pad.channelSprites[0], pad.channel.sprite); // pad 1's channel
 	}
 
 	[Fact]
 	public void TheBackTouchRaisesTheFlagsOfTheManagerInCharge() {
 		costumes = Manager().GetComponent<CostumesManager>();
-		HoldBackTouch touch = Make<HoldBackTouch>();
+		HoldBackTouch touch = Make<BoxCollider>("Back").gameObject.AddComponent<HoldBackTouch>();
+		EngineHost.SetMouse(MainCamera(new Vector3(0, 0, -10)).WorldToScreenPoint(touch.transform.position));
+		EngineHost.MouseButton(0, true);
 		EngineHost.Frame();
-		touch.SendMessage("OnMouseDown");
 		Assert.True(costumes.touchBackStart && !costumes.touchBackEnd);
-		touch.SendMessage("OnMouseUp");
+		EngineHost.MouseButton(0, false);
+		EngineHost.Frame();
 		Assert.True(costumes.touchBackEnd);
 		Online();
-		touch.SendMessage("OnMouseDown");
-		touch.SendMessage("OnMouseUp");
+		EngineHost.MouseButton(0, true);
+		EngineHost.Frame();
+		EngineHost.MouseButton(0, false);
+		EngineHost.Frame();
 		Assert.True(NetworkManager.instance.touchBackStart && NetworkManager.instance.touchBackEnd);
 	}
 

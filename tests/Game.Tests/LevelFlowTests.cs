@@ -99,6 +99,19 @@ public class LevelFlowTests : World {
 	}
 
 	[Fact]
+	public void ATimerOnTheManagerStartsARoundFromItsInspectorTime() {
+		Timer timer = null;
+		EngineHost.RegisterScene("Menu", () => { timer = Countdown(30); timer.transform.parent = Scenes.GameManagerObject().transform; });
+		EngineHost.RegisterScene("Level1", () => { });
+		Application.LoadLevel(0);
+		EngineHost.Frames(2);
+		Assert.Equal(11f, timer.timeLeft);
+		Application.LoadLevel(1);
+		EngineHost.Frame();
+		Assert.Equal(30f, timer.timeLeft);
+	}
+
+	[Fact]
 	public void ReadyPlayersSpawnOnDifferentSpawnPoints() {
 		MovementController[] players = RunLevel(0, 2, 3, 5);
 		Assert.Equal(new[] { 0, 2, 3, 5 }, players.Select(p => p.playerNum));

@@ -215,11 +215,12 @@ public class LevelPiecesTests : World {
 	public void ScrollTextureTilesByWorldScaleAndScrollsBySpeed() {
 		MeshRenderer wall = Piece<MeshRenderer>(Vector3.zero, r => {
 			r.transform.localScale = new Vector3(4, 1, 1);
+			r.sharedMaterial.SetTextureScale("_MainTex", new Vector2(1, 5));
 			ScrollTexture scroll = r.gameObject.AddComponent<ScrollTexture>();
-			scroll.scale = new Vector2(2, 1); scroll.speed = new Vector2(1, 0); scroll.startOffset = new Vector2(0.25f, 0);
+			scroll.scale = new Vector2(2, 0); scroll.speed = new Vector2(1, 0); scroll.startOffset = new Vector2(0.25f, 0);
 		});
 		EngineHost.Frame(1);
-		Assert.Equal(new Vector2(2, 1), wall.material.GetTextureScale("_MainTex"));
+		Assert.Equal(new Vector2(2, 5), wall.material.GetTextureScale("_MainTex")); // 0 on y keeps the material's tiling
 		Assert.Equal(0.75f, wall.material.GetTextureOffset("_MainTex").x, 3);
 	}
 

@@ -184,6 +184,7 @@ public class MenuScreensTests : MenuWorld {
 		Click(camera, zoom);
 		Assert.Equal(6f, viewer.mySprite.transform.localScale.x, 3);
 		Assert.True(viewer.zoomArrows[0].enabled);
+		EngineHost.SetMouse(Vector3.zero); // off the zoom button, whose hover would take the selection back
 		Tap(Next);
 		Assert.Equal(2f, viewer.mySprite.transform.localScale.x);
 		Tap(Back);

@@ -113,7 +113,7 @@ public class MenuTests : MenuWorld {
 	}
 
 	[Fact]
-	public void AClickSelectsASecondClickActivatesAndHoverMovesTheSelection() {
+	public void HoverMovesTheSelectionAndAClickActivatesTheItemUnderTheMouse() {
 		Camera camera = null;
 		Probe a = null, b = null;
 		MenuObjectTouchscreen arrow = null;
@@ -122,20 +122,22 @@ public class MenuTests : MenuWorld {
 			a = Make<BoxCollider>("A").gameObject.AddComponent<Probe>();
 			b = Make<BoxCollider>("B").gameObject.AddComponent<Probe>();
 			b.transform.position = new Vector3(3, 0, 0);
-			a.selected = true;
+			b.selected = true;
 			arrow = Make<BoxCollider>("ArrowOfB").gameObject.AddComponent<MenuObjectTouchscreen>();
+			arrow.transform.position = new Vector3(3, 2, 0);
 			arrow.menuObject = b;
 		});
 		Settle();
-		Click(camera, b);
-		Assert.True(b.selected && !a.selected);
-		Assert.Equal(0, b.activations);
-		Click(camera, b);
-		Assert.Equal(1, b.activations);
-		a.SendMessage("OnMouseEnter");
+		EngineHost.SetMouse(camera.WorldToScreenPoint(a.transform.position));
+		EngineHost.Frame();
 		Assert.True(a.selected && !b.selected);
-		arrow.SendMessage("OnMouseOver");
+		EngineHost.SetMouse(camera.WorldToScreenPoint(arrow.transform.position));
+		EngineHost.Frame();
 		Assert.True(b.selected && !a.selected);
+		Click(camera, a);
+		Assert.True(a.selected && !b.selected);
+		Assert.Equal(1, a.activations);
+		Assert.Equal(0, b.activations);
 	}
 
 	[Fact]
@@ -235,6 +237,9 @@ public class MenuTests : MenuWorld {
 		Assert.Equal(Color.grey, sprite.color);
 		Assert.True(runOnly.GetComponent<Renderer>().enabled);
 		Assert.False(twoPads.GetComponent<Renderer>().enabled);
+		EngineHost.PlugPad(1, true);
+		EngineHost.Frame();
+		Assert.True(twoPads.GetComponent<Renderer>().enabled);
 		Tap(Right);
 		Assert.Equal(Color.red, sprite.color);
 		Assert.Equal(new Vector3(0.5f, 0.5f, 0), b.transform.position);
@@ -245,20 +250,25 @@ public class MenuTests : MenuWorld {
 
 	[Fact]
 	public void HoverColoursOnlyWhileTheMouseIsOverAndNotDuringTheClickCooldown() {
+		Camera camera = null;
 		MouseOverVisibility hover = null;
 		EngineHost.Build(() => {
-			hover = Make<SpriteRenderer>("Button").gameObject.AddComponent<MouseOverVisibility>();
+			camera = MainCamera(new Vector3(0, 0, -10));
+			hover = Make<BoxCollider>("Button").gameObject.AddComponent<MouseOverVisibility>();
+			hover.gameObject.AddComponent<SpriteRenderer>();
 			hover.colourWhenSelected = Color.red; hover.colourWhenUnselected = Color.grey;
 		});
 		SpriteRenderer sprite = hover.GetComponent<SpriteRenderer>();
+		Vector3 over = camera.WorldToScreenPoint(hover.transform.position);
 		ClickCheck.clickCooldown = 0;
-		hover.SendMessage("OnMouseOver");
+		EngineHost.SetMouse(over);
 		EngineHost.Frame();
 		Assert.Equal(Color.red, sprite.color);
+		EngineHost.SetMouse(Vector3.zero);
 		EngineHost.Frame();
 		Assert.Equal(Color.grey, sprite.color);
 		ClickCheck.clickCooldown = 0.2f;
-		hover.SendMessage("OnMouseOver");
+		EngineHost.SetMouse(over);
 		EngineHost.Frame();
 		Assert.Equal(Color.grey, sprite.color);
 	}

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -38,6 +39,20 @@ public class MusicTests : World {
 		EngineHost.Build(() => { setter = Make<MusicSetter>(); setter.newSong = ""; });
 		EngineHost.Frame();
 		Assert.False(MusicManager.GetIsPlaying());
+	}
+
+	[Fact]
+	public void TheMicrophoneLevelIsHalfOfTwoPlusTheLogOfTheLoudness() {
+		MicInput mic = Make<MicInput>();
+		mic.recording = true;
+		EngineHost.Frame();
+		AudioClip heard = EngineHost.microphoneClip;
+		heard.SetData(Enumerable.Repeat(0.1f, heard.samples).ToArray(), 0);
+		EngineHost.Frame();
+		Assert.Equal(0.5f, mic.getDbScale(), 3);
+		heard.SetData(Enumerable.Repeat(1f, heard.samples).ToArray(), 0);
+		EngineHost.Frame();
+		Assert.Equal(1f, mic.getDbScale(), 3);
 	}
 
 	[Fact]

@@ -118,10 +118,13 @@ public class ServicesTests : World, IDisposable {
 		StatTracker.ModStat("falls", 2);
 		StatTracker.ModStat("falls", 3);
 		Assert.Equal(5, StatTracker.GetStat("falls"));
-		StatTracker.SaveStats(true);
+		StatTracker.SaveStats(false); // kept for the next save, not due yet
 		CustomInput.Set(0, In.Jump, (int)KeyCode.Space);
 		CustomInput.SetJoy(1, In.Jump, (int)KeyCode.Joystick1Button4);
 		CustomInput.Save();
+		EngineHost.Build(() => { MenuObjectExit exit = Make<MenuObjectExit>(); exit.selected = exit.activateWithMenuNext = true; });
+		EngineHost.Run(0.4f);
+		Tap(KeyCode.Space); // the quit item, with the new jump key
 		Restart();
 		StartGame();
 		Assert.True(AchievementTracker.GetAchievement("first"));
