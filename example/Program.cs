@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Plays the engine's part: loads the first scene and runs frames of 1/60 s. Each line of standard input is a key
-/// name (up, down, left, right, enter, escape, space, or a letter: z is jump and menu next, x punch and back, c
-/// dash, v taunt), optionally followed by how many frames to hold it (default 1), after which 10 more frames run;
+/// name (up, down, left, right, enter, escape, space, or a letter: z is jump and menu next, x punch and back, v
+/// taunt), optionally followed by how many frames to hold it (default 1), after which 10 more frames run;
 /// a blank line runs 30 frames.
 /// It prints what a player would see change, and ends when the game quits or a few seconds after the input ends.
 /// </summary>

@@ -8,7 +8,6 @@ public enum ControlTypes {
 	Right,
 	Jump,
 	Attack,
-	Boost,
 	Taunt,
 	Start
 }

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// Controller buttons are kept as JoystickButton0..19 and read on the player's own pad.
 /// </summary>
 public static class CustomInput {
-	public enum InputIndex { Up, Down, Left, Right, Jump, Attack, Boost, Taunt, Start }
+	public enum InputIndex { Up, Down, Left, Right, Jump, Attack, Taunt, Start }
 
 	public static bool blockInputs = false;
 	public static bool lastWasKeyboard = true;
@@ -19,11 +19,11 @@ public static class CustomInput {
 
 	static readonly int[] defaultKeys = {
 		(int)KeyCode.UpArrow, (int)KeyCode.DownArrow, (int)KeyCode.LeftArrow, (int)KeyCode.RightArrow,
-		(int)KeyCode.Z, (int)KeyCode.X, (int)KeyCode.C, (int)KeyCode.V, (int)KeyCode.Return
+		(int)KeyCode.Z, (int)KeyCode.X, (int)KeyCode.V, (int)KeyCode.Return
 	};
 	// Pads give their directions as axes, so only the buttons have defaults.
 	static readonly int[] defaultJoy = { 0, 0, 0, 0,
-		(int)KeyCode.JoystickButton0, (int)KeyCode.JoystickButton1, (int)KeyCode.JoystickButton2,
+		(int)KeyCode.JoystickButton0, (int)KeyCode.JoystickButton1,
 		(int)KeyCode.JoystickButton3, (int)KeyCode.JoystickButton7
 	};
 

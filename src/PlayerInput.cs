@@ -64,14 +64,6 @@ public class PlayerInput : MonoBehaviour {
 			movement.Punch(atkNum, false);
 		}
 
-		if(Pressed(controller, CustomInput.InputIndex.Boost)) {
-			Vector3 boostDir = new Vector3(Mathf.Abs(horizontal) >= deadZone ? Mathf.Sign(horizontal) : 0, Mathf.Abs(vertical) >= deadZone ? Mathf.Sign(vertical) : 0, 0);
-			if(boostDir == Vector3.zero) {
-				boostDir = new Vector3(movement.GetLookingRight(), 0, 0);
-			}
-			movement.boost(boostDir);
-		}
-
 		if(Pressed(controller, CustomInput.InputIndex.Taunt)) {
 			movement.Taunt(0, false);
 		}

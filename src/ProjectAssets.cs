@@ -13,7 +13,7 @@ public static class ProjectAssets {
 
 	static GameObject MusicPlayerPrefab() {
 		GameObject player = new GameObject("_MusicPlayer");
-		player.AddComponent<AudioSource>();
+		player.AddComponent<AudioSource>().loop = true;
 		player.AddComponent<MusicPlayer>();
 		return player;
 	}

@@ -30,6 +30,9 @@ public static class StatTracker {
 			Stats().Add(stat);
 		}
 		stat.value = value;
+		if (SteamManager.Initialized) {
+			Steamworks.SteamUserStats.SetStat(key, value);
+		}
 
 		foreach (int achievement in AchievementTracker.GetWatchers(key)) {
 			AchievementTracker.CheckAchievement(achievement);

@@ -26,4 +26,12 @@ public class TextureFastSwitch : MonoBehaviour {
 			myRenderer.material.mainTexture = textures[current];
 		}
 	}
+
+	//the electrified effect goes when its Suicide ends the stun or a hit cuts the stun short: the player shows again
+	void OnDestroy() {
+		MovementController movement = GetComponentInParent<MovementController>();
+		if(movement != null) {
+			movement.sprite.enabled = true;
+		}
+	}
 }

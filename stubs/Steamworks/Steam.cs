@@ -34,6 +34,7 @@ namespace Steamworks {
 			SteamAPI.Post(new UserStatsReceived_t { m_eResult = steamIDUser == SteamUser.GetSteamID() ? EResult.k_EResultOK : EResult.k_EResultFail });
 		}
 		public static bool GetStat(string pchName, out int pData) { stats.TryGetValue(pchName, out pData); return true; }
+		public static bool SetStat(string pchName, int nData) { stats[pchName] = nData; return true; }
 		public static bool GetAchievement(string pchName, out bool pbAchieved) { pbAchieved = achieved.Contains(pchName); return true; }
 		public static bool SetAchievement(string pchName) { achieved.Add(pchName); return true; }
 		public static bool ClearAchievement(string pchName) { achieved.Remove(pchName); return true; }

@@ -240,7 +240,9 @@ namespace UnityEngine {
 			if (obj == null) return;
 			if (obj is GameObject go) {
 				foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
-				foreach (Component c in go.components.ToArray()) DestroyComponent(c);
+				//the transform goes last: a script's OnDestroy still finds its object in the hierarchy
+				foreach (Component c in go.components.ToArray()) if (!(c is Transform)) DestroyComponent(c);
+				DestroyComponent(go.transform);
 				if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
 				go.destroyed = true;
 				objects.Remove(go);

@@ -140,10 +140,10 @@ public class LevelPiecesTests : World {
 	}
 
 	[Fact]
-	public void LightningStunsThePlayersInItsRays() {
+	public void LightningStunsThePlayersInItsRaysUntilTheJoltGoes() {
 		MovementController[] players = RunLevel(0, 1);
 		PowerupsController powerups = GameObject.Find("_LevelManager").GetComponent<PowerupsController>();
-		powerups.electrifiedHueObject = powerups.electrifiedValObject = EngineHost.BuildAsset(() => new GameObject("Electrified"));
+		powerups.electrifiedHueObject = powerups.electrifiedValObject = EngineHost.BuildAsset(() => Make<TextureFastSwitch>("Electrified").gameObject);
 		players[0].transform.position = new Vector3(-4, 1, 0);
 		players[1].transform.position = new Vector3(4, 1, 0);
 		Piece<LightningHit>(new Vector3(-3.5f, 1, 0)); //its rays fall within a unit to its left
@@ -151,6 +151,9 @@ public class LevelPiecesTests : World {
 		Assert.True(players[0].getStunned());
 		Assert.False(players[1].getStunned());
 		Assert.Equal(powerups.lightningSeconds, players[0].GetComponentInChildren<Suicide>().seconds); //the jolt shown
+		Assert.False(players[0].sprite.enabled);
+		EngineHost.Run(powerups.lightningSeconds + 0.1f);
+		Assert.True(players[0].sprite.enabled);
 	}
 
 	[Fact]

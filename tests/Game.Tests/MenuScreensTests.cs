@@ -236,7 +236,7 @@ public class MenuScreensTests : MenuWorld {
 		ControlsMenu menu = null;
 		EngineHost.Build(() => {
 			menu = Make<ControlsMenu>("Controls");
-			TextMesh[] Labels(string kind) { return Enumerable.Range(0, 9).Select(i => Make<TextMesh>(kind + i)).ToArray(); }
+			TextMesh[] Labels(string kind) { return Enumerable.Range(0, 8).Select(i => Make<TextMesh>(kind + i)).ToArray(); }
 			menu.inputNames = Labels("Name"); menu.keyboardInputs = Labels("Key"); menu.joystickInputs = Labels("Button");
 			menu.activeColor = Color.red; menu.inactiveColor = Color.white;
 		});
@@ -247,10 +247,10 @@ public class MenuScreensTests : MenuWorld {
 		EngineHost.Run(0.3f);
 		Assert.True(CustomInput.blockInputs);
 		Assert.Equal(Color.red, menu.inputNames[0].color);
-		KeyCode[] keys = { KeyCode.W, KeyCode.S, KeyCode.A, KeyCode.D, KeyCode.J, KeyCode.K, KeyCode.L, KeyCode.I };
+		KeyCode[] keys = { KeyCode.W, KeyCode.S, KeyCode.A, KeyCode.D, KeyCode.J, KeyCode.K, KeyCode.I };
 		foreach (KeyCode key in keys) PressAndRelease(key);
 		EngineHost.Run(0.3f);
-		Assert.Equal(keys.Select(k => (int)k), Enumerable.Range(0, 8).Select(i => CustomInput.GetKey(0, (CustomInput.InputIndex)i)));
+		Assert.Equal(keys.Select(k => (int)k), Enumerable.Range(0, 7).Select(i => CustomInput.GetKey(0, (CustomInput.InputIndex)i)));
 		Assert.Equal((int)KeyCode.Return, CustomInput.GetKey(0, CustomInput.InputIndex.Start));
 		Assert.Equal("w", menu.keyboardInputs[0].text);
 		Assert.Equal(Color.white, menu.inputNames[0].color);

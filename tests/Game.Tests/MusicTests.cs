@@ -5,6 +5,13 @@ public class MusicTests : World {
 	static AudioSource Source() { return Object.FindObjectOfType<MusicPlayer>().source; }
 
 	[Fact]
+	public void TheFirstSongLoops() {
+		EngineHost.Build(() => Make<MusicSetter>().newSong = "ForestGroove");
+		EngineHost.Run(1.5f); //past the end of the 1 s clip
+		Assert.Equal("ForestGroove", MusicManager.GetWhatIsPlaying());
+	}
+
+	[Fact]
 	public void AnIntroIsFollowedByItsLoop() {
 		MusicManager.Play("MenuIntro");
 		EngineHost.Frame();

@@ -159,6 +159,18 @@ public class ServicesTests : World, IDisposable {
 	}
 
 	[Fact]
+	public void WithSteamTheDistanceRunReachesSteamsStat() {
+		RunLevel(0);
+		EngineHost.Build(() => Make<SteamManager>());
+		EngineHost.Press(KeyCode.RightArrow);
+		EngineHost.Run(1f);
+		int run;
+		SteamUserStats.GetStat("runDist", out run);
+		Assert.True(run > 0);
+		Assert.Equal(StatTracker.GetStat("runDist"), run);
+	}
+
+	[Fact]
 	public void VideoSettingsReachTheEngineAndTheSave() {
 		SaveManager.FileLoad();
 		QualityControl.Init();
@@ -275,9 +287,9 @@ public class ServicesTests : World, IDisposable {
 	[Fact]
 	public void TestInputBindsPadButtonsForTwoPlayersThenSaves() {
 		Make<TestInput>();
-		for (int n = 0; n < 18; n++) PressAndRelease(KeyCode.Joystick1Button0 + n % 9);
+		for (int n = 0; n < 16; n++) PressAndRelease(KeyCode.Joystick1Button0 + n % 8);
 		EngineHost.Frame();
-		Assert.Equal("button 8", CustomInput.JoyToString(1, 8));
+		Assert.Equal("button 7", CustomInput.JoyToString(1, 7));
 		Assert.Equal((int)KeyCode.JoystickButton6, SaveManager.saveFile.customInputJoyCodes[1][6]);
 	}
 
