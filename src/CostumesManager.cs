@@ -58,10 +58,14 @@ public class CostumesManager : Photon.MonoBehaviour
 	}
 
 	/// <summary>
-	/// Every CharacterSelect in the scene gets its ownership checked, once.
+	/// Every CharacterSelect in the scene gets its ownership checked, once. Offline, a released touch back leaves.
 	/// </summary>
 	void Update()
 	{
+		if (touchBackStart && touchBackEnd)
+		{
+			IWantOut();
+		}
 		foreach (CharacterSelect slot in FindObjectsOfType<CharacterSelect>())
 		{
 			if (!checkedSlots.Contains(slot))
@@ -236,7 +240,8 @@ public class CostumesManager : Photon.MonoBehaviour
 	}
 
 	/// <summary>
-	/// Goes ahead when a player besides the colour master is ready and nobody is still choosing.
+	/// Goes ahead when GameManager's minimum of players (at least one) besides the colour master are ready and
+	/// nobody is still choosing.
 	/// </summary>
 	public void RequestStart(GameObject caller)
 	{
@@ -252,7 +257,7 @@ public class CostumesManager : Photon.MonoBehaviour
 				players++;
 			}
 		}
-		if (players > 0)
+		if (players > 0 && players >= GameManager.instance.minPlayers)
 		{
 			starting = true;
 			caller.GetComponent<MenuObjectRunbow>().StartApproved();
@@ -260,10 +265,12 @@ public class CostumesManager : Photon.MonoBehaviour
 	}
 
 	/// <summary>
-	/// The colour master, who cannot step back from ready, leaves the screen instead.
+	/// The colour master, who cannot step back from ready, leaves the screen instead, as does a released touch back.
 	/// </summary>
 	public void IWantOut()
 	{
+		touchBackStart = false;
+		touchBackEnd = false;
 		GameManager.instance.BackToMenu();
 	}
 

@@ -79,6 +79,7 @@ public class GameManager : Photon.MonoBehaviour
     /// </summary>
     public bool autoAddEnd = true;
     public int maxPlayers = 9;
+    public int minPlayers = 1;
     #endregion
 
     #region Settings and flags
@@ -381,9 +382,9 @@ public class GameManager : Photon.MonoBehaviour
         maxPlayers = players;
     }
 
-    // Nothing here reads a minimum.
     public void setMinPlayers(int players)
     {
+        minPlayers = players;
     }
 
     /// <summary>

@@ -545,6 +545,9 @@ public class MenuObject : MonoBehaviour {
                                 Debug.Log("Back");
                                 Jump(back, directions.back);
                             }
+                            else if (cooldownTimer <= 0 && InputParser.GetMenuBackDown(false) && NetworkManager.instance) {
+                                NetworkManager.instance.AskToDisconnect();
+                            }
                             else if (gameObject.GetComponent<MenuObjectGallery>() && cooldownTimer <= 0) {
                                 if (pressedNext || forcedNext || pressedBack) {
                                     forcedNext = false;

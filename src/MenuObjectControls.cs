@@ -124,6 +124,7 @@ public class MenuObjectControls : MenuObject {
             // Unbind first clears that input from any other control and shows which one lost it.
             Unbind(decision);
             CustomInput.SetJoy(MenuObjectSettings.controlsPlayer, (CustomInput.InputIndex)setControl, decision);
+            CustomInput.Save();
             StartCoroutine("WaitAndUnblock");
 
         }
@@ -135,6 +136,7 @@ public class MenuObjectControls : MenuObject {
         if (decision != 0) {
             Unbind(decision);
             CustomInput.Set(MenuObjectSettings.controlsPlayer, (CustomInput.InputIndex)setControl, decision);
+            CustomInput.Save();
             StartCoroutine("WaitAndUnblock");
 
         }

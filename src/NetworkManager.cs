@@ -66,6 +66,21 @@ public class NetworkManager : Photon.MonoBehaviour
 			PhotonNetwork.offlineMode = false;
 			PhotonNetwork.ConnectUsingSettings(gameVersion);
 		}
+		if (touchBackStart && touchBackEnd)
+		{
+			AskToDisconnect();
+		}
+	}
+
+	/// <summary>
+	/// The back input or a released touch back, online: opens the disconnect prompt unless one is up.
+	/// </summary>
+	public void AskToDisconnect()
+	{
+		if (!FindObjectOfType<DisconnectPrompt>())
+		{
+			new GameObject("DisconnectPrompt").AddComponent<DisconnectPrompt>();
+		}
 	}
 
 	public void PublicGame()

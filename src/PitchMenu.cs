@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Pitch menu screen. After startDelay it slides the intro text into place, and goToNext pans the
-/// camera from the title view to the player screen.
+/// Pitch menu screen. After startDelay it slides the intro text into place, and a menu next press on
+/// the title view goes on through goToNext, which pans the camera to the player screen.
 /// </summary>
 public class PitchMenu : MonoBehaviour
 {
@@ -68,6 +68,10 @@ public class PitchMenu : MonoBehaviour
 
         if (cameraTarget == titleScreen && !sellSheet)
         {
+            if (InputParser.GetMenuNextDown())
+            {
+                goToNext();
+            }
         }
         if (camera.transform.position != cameraTarget)
         {

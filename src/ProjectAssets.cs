@@ -9,6 +9,10 @@ public static class ProjectAssets {
 		EngineHost.RegisterAsset("Music/_MusicPlayer", EngineHost.BuildAsset(MusicPlayerPrefab));
 		EngineHost.RegisterAsset("Prefabs/Player", EngineHost.BuildAsset(PlayerPrefab));
 		EngineHost.RegisterAsset("Prefabs/SaveIndicator", EngineHost.BuildAsset(SaveIndicatorPrefab));
+		// The gallery's animatics are art: each is a blank placeholder.
+		foreach (string animatic in new string[] { "AdventureStart", "AdventureEnd", "BowhemothStart", "BowhemothEnd", "SpaceStartAnim", "SpaceEndAnim" }) {
+			EngineHost.RegisterAsset("Gallery/Animatics/" + animatic, EngineHost.BuildAsset(() => new GameObject(animatic)));
+		}
 	}
 
 	static GameObject MusicPlayerPrefab() {

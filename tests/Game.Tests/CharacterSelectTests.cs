@@ -127,18 +127,30 @@ public class CharacterSelectTests : World {
 	}
 
 	[Fact]
-	public void TheBackTouchRaisesTheFlagsOfTheManagerInCharge() {
-		costumes = Manager().GetComponent<CostumesManager>();
-		HoldBackTouch touch = Make<HoldBackTouch>();
+	public void TheStartWaitsForTheMinimumOfReadyPlayers() {
+		SelectScreen(() => GameObject.Find("start").GetComponent<MenuObject>().activateWithMenuNext = true);
+		GameManager.instance.setMinPlayers(2);
+		Tap(KeyCode.Z, 0.6f);
+		Tap(KeyCode.Z, 1.2f);
+		Tap(KeyCode.Z, 1.2f);
+		Assert.True(costumes.GetReadyPlayers(0));
+		Assert.False(GameManager.instance.IsAGameRunning());
+		Tap(KeyCode.Joystick1Button0, 0.6f);
+		Tap(KeyCode.Joystick1Button0, 1.2f);
+		Tap(KeyCode.Z);
+		Assert.True(GameManager.instance.IsAGameRunning());
+	}
+
+	[Fact]
+	public void AClickOnTheBackTouchLeavesTheSelectScreenForTheMenu() {
+		HoldBackTouch touch = null;
+		SelectScreen(() => touch = Make<BoxCollider>("BackTouch").gameObject.AddComponent<HoldBackTouch>());
+		EngineHost.Call(touch, "OnMouseDown", null); // until the frame loop sends mouse messages
 		EngineHost.Frame();
-		touch.SendMessage("OnMouseDown");
-		Assert.True(costumes.touchBackStart && !costumes.touchBackEnd);
-		touch.SendMessage("OnMouseUp");
-		Assert.True(costumes.touchBackEnd);
-		Online();
-		touch.SendMessage("OnMouseDown");
-		touch.SendMessage("OnMouseUp");
-		Assert.True(NetworkManager.instance.touchBackStart && NetworkManager.instance.touchBackEnd);
+		EngineHost.Call(touch, "OnMouseUp", null); // until the frame loop sends mouse messages
+		EngineHost.Run(3f);
+		Assert.Equal("Menu", Application.loadedLevelName);
+		Assert.False(costumes.touchBackStart || costumes.touchBackEnd);
 	}
 
 	// The online menu: the item choosing the kind of game (selected), the password digits, then the connect item.
@@ -193,15 +205,18 @@ public class CharacterSelectTests : World {
 	}
 
 	[Fact]
-	public void TheDisconnectPromptStaysOnBackAndLeavesOnNext() {
+	public void OnlineBackAsksWhetherToLeaveThenBackStaysAndNextLeaves() {
+		SelectScreen();
 		Online();
-		DisconnectPrompt prompt = Make<DisconnectPrompt>();
-		EngineHost.Tap(KeyCode.X);
-		Assert.False(prompt);
+		EngineHost.Run(0.3f);
+		Tap(KeyCode.X);
+		Assert.Single(Object.FindObjectsOfType<DisconnectPrompt>());
+		Tap(KeyCode.X);
+		Assert.Empty(Object.FindObjectsOfType<DisconnectPrompt>());
 		Assert.True(NetworkManager.instance && PhotonNetwork.room != null);
-		prompt = Make<DisconnectPrompt>();
-		EngineHost.Tap(KeyCode.Z);
-		Assert.False(prompt);
+		Tap(KeyCode.X);
+		Tap(KeyCode.Z);
+		Assert.Empty(Object.FindObjectsOfType<DisconnectPrompt>());
 		Assert.True(NetworkManager.instance == null && PhotonNetwork.room == null && PhotonNetwork.offlineMode);
 		Assert.True(NetworkManager.slotsIControl[1]);
 		EngineHost.Run(3f);

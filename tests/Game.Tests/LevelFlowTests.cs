@@ -183,10 +183,11 @@ public class LevelFlowTests : World {
 		Assert.Equal(-3f, text.transform.position.y, 3);
 		EngineHost.Run(0.4f);
 		Assert.Equal(5f, text.transform.position.y, 3);
-		pitch.goToNext();
-		EngineHost.Run(0.4f);
+		Tap(KeyCode.Z, 0.4f);
 		Assert.Equal(new Vector3(124, 12, -10), camera.transform.position);
 		Assert.Null(GameObject.Find("WaitGates"));
+		Tap(KeyCode.Z, 0.4f);
+		Assert.Equal(new Vector3(124, 12, -10), camera.transform.position);
 	}
 
 	[Fact]

@@ -140,6 +140,31 @@ public class MenuScreensTests : MenuWorld {
 		Assert.Empty(UnlockTracker.dlcs);
 	}
 
+	// The gallery's viewer with its parts, and a thumbnail leading to it for each item, the first selected.
+	static MenuObjectGallery Gallery(out MenuObject[] thumbs, params string[] items) {
+		MenuObjectGallery viewer = Make<MenuObjectGallery>("Viewer");
+		viewer.mySprite = Make<SpriteRenderer>("Picture");
+		viewer.zoomArrows = new[] { Make<SpriteRenderer>("Arrow") };
+		SpriteRenderer spare = viewer.spriteBackground = Make<SpriteRenderer>("Spare");
+		viewer.characterBackgrounds = new[] { spare, spare };
+		viewer.characterStates = new[] { spare, spare, spare };
+		viewer.myVideo = Make<AudioSource>("Video").gameObject.AddComponent<MeshRenderer>();
+		viewer.myHue = Make<SkeletonAnimation>("Hue").gameObject;
+		viewer.myVal = Make<SkeletonAnimation>("Val").gameObject;
+		viewer.myHue.AddComponent<MeshRenderer>();
+		viewer.myVal.AddComponent<MeshRenderer>();
+		LocalizedText label = viewer.characterName = Text("Label");
+		viewer.gameName = new[] { label, label, label };
+		viewer.descriptionText = label.gameObject;
+		thumbs = items.Select(item => {
+			MenuObject thumb = Make<MenuObject>(item);
+			thumb.galleryItem = item; thumb.next = viewer.gameObject;
+			return thumb;
+		}).ToArray();
+		thumbs[0].selected = true;
+		return viewer;
+	}
+
 	[Fact]
 	public void TheGalleryShowsUnlockedPicturesBrowsesPastLockedOnesZoomsAndGoesBack() {
 		Camera camera = null;
@@ -148,26 +173,8 @@ public class MenuScreensTests : MenuWorld {
 		MenuObjectTouchscreen zoom = null;
 		EngineHost.Build(() => {
 			camera = MouseCamera();
-			viewer = Make<MenuObjectGallery>("Viewer");
-			viewer.mySprite = Make<SpriteRenderer>("Picture");
-			viewer.zoomArrows = new[] { Make<SpriteRenderer>("Arrow") };
-			SpriteRenderer spare = viewer.spriteBackground = Make<SpriteRenderer>("Spare");
-			viewer.characterBackgrounds = new[] { spare, spare };
-			viewer.characterStates = new[] { spare, spare, spare };
-			viewer.myVideo = Make<AudioSource>("Video").gameObject.AddComponent<MeshRenderer>();
-			viewer.myHue = Make<SkeletonAnimation>("Hue").gameObject;
-			viewer.myVal = Make<SkeletonAnimation>("Val").gameObject;
-			viewer.myHue.AddComponent<MeshRenderer>();
-			viewer.myVal.AddComponent<MeshRenderer>();
-			LocalizedText label = viewer.characterName = Text("Label");
-			viewer.gameName = new[] { label, label, label };
-			viewer.descriptionText = label.gameObject;
-			thumbs = new[] { "ART_One", "ART_Two", "ART_Three" }.Select(item => {
-				MenuObject thumb = Make<MenuObject>(item);
-				thumb.galleryItem = item; thumb.next = viewer.gameObject;
-				return thumb;
-			}).ToArray();
-			thumbs[0].selected = true; thumbs[0].right = thumbs[1].gameObject; thumbs[1].right = thumbs[2].gameObject;
+			viewer = Gallery(out thumbs, "ART_One", "ART_Two", "ART_Three");
+			thumbs[0].right = thumbs[1].gameObject; thumbs[1].right = thumbs[2].gameObject;
 			thumbs[2].gallerySize = 2; thumbs[2].galleryZoom = 1.5f;
 			zoom = Make<BoxCollider>("ZoomButton").gameObject.AddComponent<MenuObjectTouchscreen>();
 			zoom.screen = MenuObjectTouchScenes.GalleryArt; zoom.menuObject = viewer;
@@ -192,6 +199,24 @@ public class MenuScreensTests : MenuWorld {
 	}
 
 	[Fact]
+	public void AnAnimaticPlaysForItsTimeWithTheMusicMutedThenCloses() {
+		MenuObjectGallery viewer = null;
+		MenuObject[] thumbs = null;
+		EngineHost.Build(() => viewer = Gallery(out thumbs, "ANIM_BowhemothEnd"));
+		UnlockTracker.SetUnlocked("ANIM_BowhemothEnd");
+		Settle();
+		Tap(Next);
+		Assert.True(viewer.selected && GameObject.Find("BowhemothEnd(Clone)"));
+		Assert.Equal(0f, MusicManager.GetVolume());
+		EngineHost.Run(3.5f);
+		Assert.True(viewer.selected && GameObject.Find("BowhemothEnd(Clone)"));
+		EngineHost.Run(0.5f);
+		Assert.True(thumbs[0].selected && !viewer.selected);
+		Assert.Null(GameObject.Find("BowhemothEnd(Clone)"));
+		Assert.Equal(1f, MusicManager.GetVolume());
+	}
+
+	[Fact]
 	public void ARebindingRowTakesTheNextKeyAndItsLookFollowsItsState() {
 		MenuObjectSettings.controlsPlayer = 0;
 		MenuObjectSettings.controlsType = false;
@@ -199,6 +224,7 @@ public class MenuScreensTests : MenuWorld {
 		MenuObject below = null;
 		SpriteRenderer look = null;
 		EngineHost.Build(() => {
+			Scenes.GameManagerObject();
 			MouseCamera();
 			Make<SpriteRenderer>("BoxEsc");
 			Make<SpriteRenderer>("IconEsc");
@@ -228,6 +254,14 @@ public class MenuScreensTests : MenuWorld {
 		Assert.True(below.selected);
 		Assert.Equal(Color.grey, look.color);
 		Assert.False(CustomInput.blockInputs || InputParser.pause);
+
+		// Start-up again: the save file brings the binding back.
+		EngineHost.Reset();
+		SaveManager.saveFile = new SaveManager.SaveFile();
+		CustomInput.ResetToDefault();
+		ProjectAssets.Register();
+		Manager();
+		Assert.Equal((int)KeyCode.X, CustomInput.GetKey(0, CustomInput.InputIndex.Jump));
 	}
 
 	[Fact]
