@@ -32,6 +32,19 @@ public class CharacterSelectTests : World {
 		return System.Array.Find(Object.FindObjectsOfType<CharacterSelect>(), s => s.playerNum == playerNum);
 	}
 
+	// The touch back button, in front of the screen's camera, clicked through the frame loop's mouse messages.
+	static void TouchBack() {
+		Make<BoxCollider>("BackTouch").gameObject.AddComponent<HoldBackTouch>().transform.position = new Vector3(0, 0, 5);
+	}
+
+	static void ClickTouchBack() {
+		EngineHost.SetMouse(Camera.main.WorldToScreenPoint(new Vector3(0, 0, 5)));
+		EngineHost.MouseButton(0, true);
+		EngineHost.Frame();
+		EngineHost.MouseButton(0, false);
+		EngineHost.Run(0.3f);
+	}
+
 	// A room hosted by a NetworkManager told to connect, as the online menu leaves it.
 	static void Online() {
 		EngineHost.Build(() => {
@@ -148,13 +161,8 @@ public class CharacterSelectTests : World {
 
 	[Fact]
 	public void AClickOnTheBackTouchLeavesTheSelectScreenForTheMenu() {
-		HoldBackTouch touch = null;
-		SelectScreen(() => touch = Make<BoxCollider>("BackTouch").gameObject.AddComponent<HoldBackTouch>());
-		touch.transform.position = new Vector3(0, 0, 5);
-		EngineHost.SetMouse(Camera.main.WorldToScreenPoint(touch.transform.position));
-		EngineHost.MouseButton(0, true);
-		EngineHost.Frame();
-		EngineHost.MouseButton(0, false);
+		SelectScreen(TouchBack);
+		ClickTouchBack();
 		EngineHost.Run(3f);
 		Assert.Equal("Menu", Application.loadedLevelName);
 		Assert.False(costumes.touchBackStart || costumes.touchBackEnd);
@@ -213,7 +221,7 @@ public class CharacterSelectTests : World {
 
 	[Fact]
 	public void OnlineBackAsksWhetherToLeaveThenBackStaysAndNextLeaves() {
-		SelectScreen();
+		SelectScreen(TouchBack);
 		Online();
 		EngineHost.Run(0.3f);
 		Tap(KeyCode.X);
@@ -221,6 +229,10 @@ public class CharacterSelectTests : World {
 		Tap(KeyCode.X);
 		Assert.Empty(Object.FindObjectsOfType<DisconnectPrompt>());
 		Assert.True(NetworkManager.instance && PhotonNetwork.room != null);
+		ClickTouchBack();
+		Assert.Single(Object.FindObjectsOfType<DisconnectPrompt>());
+		Tap(KeyCode.X);
+		Assert.False(NetworkManager.instance.touchBackStart || NetworkManager.instance.touchBackEnd);
 		Tap(KeyCode.X);
 		Tap(KeyCode.Z);
 		Assert.Empty(Object.FindObjectsOfType<DisconnectPrompt>());
