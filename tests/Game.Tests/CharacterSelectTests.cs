@@ -38,11 +38,7 @@ public class CharacterSelectTests : World {
 	}
 
 	static void ClickTouchBack() {
-		EngineHost.SetMouse(Camera.main.WorldToScreenPoint(new Vector3(0, 0, 5)));
-		EngineHost.MouseButton(0, true);
-		EngineHost.Frame();
-		EngineHost.MouseButton(0, false);
-		EngineHost.Run(0.3f);
+		Click(Camera.main, GameObject.Find("BackTouch").transform);
 	}
 
 	// A room hosted by a NetworkManager told to connect, as the online menu leaves it.

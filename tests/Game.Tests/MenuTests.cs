@@ -48,14 +48,6 @@ public abstract class MenuWorld : World, System.IDisposable {
 		return camera;
 	}
 
-	protected static void Click(Camera camera, Component target) {
-		EngineHost.SetMouse(camera.WorldToScreenPoint(target.transform.position));
-		EngineHost.MouseButton(0, true);
-		EngineHost.Frame();
-		EngineHost.MouseButton(0, false);
-		EngineHost.Run(0.3f);
-	}
-
 	protected static LocalizedText Text(string name) {
 		return Make<MeshRenderer>(name).gameObject.AddComponent<LocalizedText>();
 	}

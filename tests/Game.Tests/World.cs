@@ -67,6 +67,15 @@ public abstract class World : IDisposable {
 		EngineHost.Frames(2);
 	}
 
+	/// <summary>A click on the target through the frame loop's mouse messages, then time for the game to settle.</summary>
+	protected static void Click(Camera camera, Component target) {
+		EngineHost.SetMouse(camera.WorldToScreenPoint(target.transform.position));
+		EngineHost.MouseButton(0, true);
+		EngineHost.Frame();
+		EngineHost.MouseButton(0, false);
+		EngineHost.Run(0.3f);
+	}
+
 	protected static void Until(Func<bool> done) {
 		for (int i = 0; i < 1200 && !done(); i++) EngineHost.Frame();
 		Assert.True(done());
