@@ -49,8 +49,8 @@ public class LevelTransition : MonoBehaviour {
         else
         {
             instance = this;
-            // Input stays paused from creation until state 3 destroys the screen and clears the
-            // flag.
+            // Input stays paused from creation until the screen is destroyed (state 3, or Start
+            // for an online client's own transition), which clears the flag.
             InputParser.pause = true;
             spriteInitialized = false;
             if (!gameManager)
@@ -83,6 +83,7 @@ public class LevelTransition : MonoBehaviour {
             else if (!remoteCall) {
                 // No idea what caused the other clients to pause, but something
                 // just got desynced. Kill that ish.
+                InputParser.pause = false;
                 Destroy(transform.root.gameObject);
             }
             else {
