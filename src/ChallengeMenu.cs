@@ -700,9 +700,9 @@ public class ChallengeMenu : MonoBehaviour
 
         this.managerDone = true;
 
-        // This check after a poster unlock uses a different coordinate set from the one in
+        // This check after a poster unlock uses the same coordinate set as the one in
         // CompleteChallenge.
-        if (!this.isSpace && !ChallengeMenu.saturaUnlocked && this.GetChallenge(new Vector2(5, 5)).complete && this.GetChallenge(new Vector2(11, 3)).complete && this.GetChallenge(new Vector2(3, 11)).complete && this.GetChallenge(new Vector2(11, 11)).complete)
+        if (!this.isSpace && !ChallengeMenu.saturaUnlocked && this.GetChallenge(new Vector2(5, 5)).complete && this.GetChallenge(new Vector2(11, 0)).complete && this.GetChallenge(new Vector2(0, 11)).complete && this.GetChallenge(new Vector2(11, 11)).complete)
         {
             this.managerDone = false;
 
@@ -846,9 +846,9 @@ public class ChallengeMenu : MonoBehaviour
     {
         if (this.cursorMoving)
         {
-            // Larger cursorSpeed makes the move slower; e.g. 8 takes about 8 seconds of deltaTime
+            // Larger cursorSpeed makes the move faster; e.g. 8 takes about 1/8 second of deltaTime
             // to reach moveTimer 1.
-            this.moveTimer += Time.deltaTime / this.cursorSpeed;
+            this.moveTimer += Time.deltaTime * this.cursorSpeed;
             this.cursor.position = Vector3.Lerp(this.GetChallenge(this.lastCoord).transform.position - (Vector3)this.cursorOffset - Vector3.forward, this.GetChallenge(this.cursorCoord).transform.position - (Vector3)this.cursorOffset - Vector3.forward, this.moveTimer);
             // The cooldown begins only after the move ends, so holding a direction repeats at move
             // time plus moveCooldown.
@@ -1087,6 +1087,11 @@ public class ChallengeMenu : MonoBehaviour
                 {
                     GameObject.Destroy(this.pluntoPortal);
                     this.satura.transform.localScale = new Vector3(1, 1, 1);
+                }
+
+                if (this.GetChallenge(new Vector2(5, 5)).complete)
+                {
+                    GameObject.Destroy(this.tinyPlunto);
                 }
 
                 if (spacePosterUnlocked)

@@ -168,10 +168,10 @@ public class MenuObject : MonoBehaviour {
         // ClickCheck.
         careAboutHover = GetComponent<Collider>() != null && Camera.main.GetComponent<ClickCheck>() != null;
 
-        // Every slot starts as limitedPlayers, so a limited item accepts no one until
+        // Every slot starts as !limitedPlayers, so a limited item accepts no one until
         // AllowToActivate grants a slot, and an unlimited one starts with all slots true.
         for (int n = 0; n < 9; n++) {
-            whoCanActivate[n] = limitedPlayers;
+            whoCanActivate[n] = !limitedPlayers;
         }
 
         // Instructions of one character or none are treated as absent, so the InstructionsText
@@ -340,7 +340,7 @@ public class MenuObject : MonoBehaviour {
                                     if (whoCanActivate[n]) {
                                         // Return counts as Next for every allowed slot, so
                                         // keyboard Enter works even in limited mode.
-                                        if (InputParser.GetMenuNextDown(n, false) || Input.GetKey(KeyCode.Return)) {
+                                        if (InputParser.GetMenuNextDown(n, false) || Input.GetKeyDown(KeyCode.Return)) {
                                             pressedNext = true;
                                         }
                                         if (InputParser.GetMenuBackDown(n, false)) {

@@ -486,6 +486,7 @@ public class MenuObjectGallery : MenuObject
 	protected override void Back()
 	{
 		Jump(myCaller.gameObject, MenuObject.directions.back);
+		zoomedIn = false;
 		if(zoomArrows != null)
 		{
 			foreach(SpriteRenderer arrow in zoomArrows)

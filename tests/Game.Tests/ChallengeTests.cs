@@ -16,7 +16,6 @@ public class ChallengeTests : World {
 	static void Map() {
 		MainCamera(new Vector3(0, -3, -10), "_GridCamera").orthographicSize = 6.5f;
 		ChallengeMenu menu = Make<ChallengeMenu>("ChallengeMenu");
-		menu.cursorSpeed = 0.25f;
 		Make<Animator>("Cursor").transform.parent = menu.transform;
 		menu.forest = new GameObject("Forest");
 		menu.tropical = new GameObject("Tropical");

@@ -200,6 +200,22 @@ public class MenuScreensTests : MenuWorld {
 	}
 
 	[Fact]
+	public void AfterBackFromAZoomedPictureAnAnimaticStillBrowsesToItsNeighbour() {
+		MenuObjectGallery viewer = null;
+		MenuObject[] thumbs = null;
+		EngineHost.Build(() => {
+			viewer = Gallery(out thumbs, "ART_One", "ANIM_BowhemothEnd", "ART_Two");
+			thumbs[0].right = thumbs[1].gameObject; thumbs[1].right = thumbs[2].gameObject;
+			thumbs[0].galleryZoom = 1.5f;
+		});
+		foreach (MenuObject thumb in thumbs) UnlockTracker.SetUnlocked(thumb.galleryItem);
+		Settle();
+		Tap(Next, Next, Back, Right, Next, Right);
+		Assert.True(viewer.mySprite.enabled);
+		Assert.Equal("Two", viewer.mySprite.sprite.name);
+	}
+
+	[Fact]
 	public void AnAnimaticPlaysForItsTimeWithTheMusicMutedThenCloses() {
 		MenuObjectGallery viewer = null;
 		MenuObject[] thumbs = null;

@@ -105,6 +105,22 @@ public class MenuTests : MenuWorld {
 	}
 
 	[Fact]
+	public void ALimitedItemTakesOnlyAllowedPlayersAndAHeldEnterOnce() {
+		Probe item = null;
+		EngineHost.Build(() => { item = Make<Probe>("Item"); item.selected = item.activateWithMenuNext = item.limitedPlayers = true; });
+		Settle();
+		Tap(Next);
+		Assert.Equal(0, item.activations);
+		item.AllowToActivate(0, true);
+		Tap(Next);
+		Assert.Equal(1, item.activations);
+		EngineHost.Run(1f);
+		EngineHost.Press(KeyCode.Return);
+		EngineHost.Run(2.5f);
+		Assert.Equal(2, item.activations);
+	}
+
+	[Fact]
 	public void HoverMovesTheSelectionAndAClickActivatesTheItemUnderTheMouse() {
 		Camera camera = null;
 		Probe a = null, b = null;
