@@ -197,6 +197,9 @@ public class Platform : MonoBehaviour
                             }
                         } else {
                             colliderPos[i] += (currPos - startPos);
+                            if (i == 0) {
+                                platBounds = new Bounds(colliderPos[i], Vector3.zero);
+                            }
                         }
                     }
                     platBounds.Expand(Vector3.up * 6.4f + Vector3.right * 6.4f);
@@ -305,6 +308,8 @@ public class Platform : MonoBehaviour
             }
         } else {
             isColored = true;
+            isReady = true;
+            enabled = !colorOnly;
             platformNumber = gameManager.getRandColor(gameObject.GetInstanceID());
             platformColor = gameManager.getColor(platformNumber, palette);
             if (sprite != null) {
@@ -317,11 +322,24 @@ public class Platform : MonoBehaviour
 
             if (colliders.Length == 1) {
                 oneCollider = true;
+                platBounds = colliders[0].bounds;
             } else {
                 for (int i = 0; i < colliders.Length; i++) {
                     colliderPos[i] = colliders[i].bounds.center;
+                    if (colliderPos[i].x < colliderPos[leftMost].x) {
+                        leftMost = i;
+                    }
+                    if (colliderPos[i].x > colliderPos[rightMost].x) {
+                        rightMost = i;
+                    }
+                    if (i == 0) {
+                        platBounds = colliders[i].bounds;
+                    } else {
+                        platBounds.Encapsulate(colliders[i].bounds);
+                    }
                 }
             }
+            platBounds.Expand(Vector3.up * 6.4f + Vector3.right * 6.4f);
         }
     }
 
@@ -530,8 +548,8 @@ public class Platform : MonoBehaviour
             return dir;
         } else {
             // Rotates dir into the frame whose up is upDir, dropping z; with upDir = right, (0,1)
-            // maps to (-1,0).
-            return new Vector3(dir.x * upDir.y + dir.y * -upDir.x, dir.x * upDir.x + dir.y * upDir.y, 0);
+            // maps to (1,0).
+            return new Vector3(dir.x * upDir.y + dir.y * upDir.x, dir.x * -upDir.x + dir.y * upDir.y, 0);
         }
     }
 }

@@ -42,6 +42,7 @@ public class TimeScale : MonoBehaviour
 				transform.localScale = new Vector3(firstScale.x, firstScale.y, transform.localScale.z);
 				prevScale = transform.localScale;
 				counter = 0;
+				t = 0;
 				firstTime = 0;
 			}
 			else // interpolate for the first scale

@@ -70,6 +70,45 @@ public class LevelPiecesTests : World {
 	}
 
 	[Fact]
+	public void ABlackPlatformColouredLaterIsSolidUnlessThePanelBehindHasItsColour() {
+		RunLevel();
+		BackPlane panel = Panel(1);
+		Platform platform = ColourPlatform(new Vector3(-3, 3, 0), 2);
+		platform.isColored = false;
+		EngineHost.Frames(3);
+		platform.ChangeColored(false);
+		panel.SetColor(platform.GetNumber());
+		EngineHost.Frames(3);
+		Assert.False(platform.GetComponent<Collider>().enabled);
+	}
+
+	[Fact]
+	public void AMovingPlatformHalfOnItsColourTestsOnlyPlayersNearIt() {
+		MovementController player = RunLevel(0)[0];
+		Panel(1);
+		Panel(2, 0.6f).transform.position = new Vector3(-20, 0, 0.6f); //colour 2 left of x 0
+		Platform platform = ColourPlatform(new Vector3(-3, 12, 0), 2); //its first box passable
+		BoxCollider right = platform.gameObject.AddComponent<BoxCollider>();
+		right.center = new Vector3(6, 0, 0);
+		for (int i = 0; i < 60; i++) {
+			platform.transform.position += new Vector3(0, 0.01f, 0);
+			EngineHost.Frame();
+		}
+		Assert.True(right.enabled);
+		Assert.False(Physics.GetIgnoreCollision(player.collider, right)); //the player far below is left alone
+	}
+
+	[Fact]
+	public void APlayerWhoseUpIsRightStandsOnAPlatformAndPassesThroughFromBeneath() {
+		Collider player = Make<BoxCollider>("Player");
+		Platform platform = Piece<Platform>(Vector3.zero, p => p.gameObject.AddComponent<BoxCollider>().size = new Vector3(2, 2, 1));
+		Platform.SetPlayerData(0, new Vector3(2, 0, 0), 1, player, Vector3.right);
+		Assert.False(platform.GetJumpable(0, platform.GetComponent<Collider>()));
+		Platform.SetPlayerData(0, new Vector3(-2, 0, 0), 1, player, Vector3.right);
+		Assert.True(platform.GetJumpable(0, platform.GetComponent<Collider>()));
+	}
+
+	[Fact]
 	public void APlayerJumpsUpThroughAColourPlatformAndLandsOnIt() {
 		MovementController player = RunLevel(0)[0];
 		Panel(1);
@@ -188,6 +227,34 @@ public class LevelPiecesTests : World {
 		Assert.Equal(2, lift.position.x - liftStart, 1);
 		Assert.Same(lift.parent, player.transform.parent);
 		Assert.Equal(lift.position.x - liftStart, player.transform.position.x - start.x, 3);
+	}
+
+	[Fact]
+	public void ACurvedMoveAwayFromDepthZeroKeepsItsChildsDepth() {
+		Transform child = null;
+		Piece<TimeMove>(new Vector3(0, 0, 1), mover => {
+			mover.movements = new[] { new TimeMovement { function = MovementFunction.sin, linearMovement = new LinearMovement(),
+				circularMovement = new CircularMovement(), sinCosMovement = new SinCosMovement { speed = 10, amplitude = 2, period = 1 } } };
+			child = Make<BoxCollider>("Child").transform;
+			child.parent = mover.transform;
+			child.localPosition = new Vector3(0, 2, 0);
+		});
+		EngineHost.Run(1);
+		Assert.Equal(1, child.position.z, 3);
+	}
+
+	[Fact]
+	public void TimeScaleGrowsInThenEasesToTheNextScaleOverItsTime() {
+		Transform grown = Piece<Transform>(Vector3.zero, t => {
+			TimeScale scale = t.gameObject.AddComponent<TimeScale>();
+			scale.firstTime = 1; scale.firstScale = Vector2.one;
+			scale.times = new[] { 2f }; scale.scales = new[] { new Vector2(3, 3) };
+		});
+		EngineHost.Frame(0.5f);
+		Assert.Equal(0.5f, grown.localScale.x, 3);
+		EngineHost.Frame(0.5f);
+		EngineHost.Frame(1);
+		Assert.Equal(2f, grown.localScale.x, 3); //halfway from 1 to 3
 	}
 
 	[Fact]
