@@ -419,9 +419,7 @@ public class MovementController : Photon.MonoBehaviour {
 
 				//flightTime stat, for the flyingTime achievement
 				if(!isGrounded) {
-					// Uses fixedDeltaTime inside Update, so flight time follows the number of
-					// frames rather than real time.
-					flyingTime += Time.fixedDeltaTime;
+					flyingTime += Time.deltaTime;
 					if(flyingTime >= 1) {
 						if(NetworkManager.playersIControl[playerNum]) {
 							StatTracker.ModStat("flyingTime", 1);
@@ -613,7 +611,7 @@ public class MovementController : Photon.MonoBehaviour {
 						}
 						myRigidbody.velocity = xVelocity;
 					} else if(Vector3.SqrMagnitude(myRigidbody.velocity) > Vector3.SqrMagnitude(myRigidbody.velocity + movingDir*walkSpeed)) {
-						myRigidbody.velocity += moveDir*walkSpeed;
+						myRigidbody.velocity += movingDir*walkSpeed;
 					}
 
 					//dust particles for walking
@@ -1537,20 +1535,19 @@ public class MovementController : Photon.MonoBehaviour {
 				bounceTimer = 1;
 			} else if(godMode) {
 				//this is for godmode, mostly for level building
-				if(caught && cameraTrans != null) {
+				if(caught && Camera.main != null) {
+					cameraTrans = Camera.main.transform;
 					Vector3 pos = cameraTrans.position + new Vector3(-11, 8, 10);
 					bool found = false;
 
-					// Steps right in 0.5 steps looking for a Backplane. pos.y never changes, and a
-					// cast that hits nothing does not move pos.
-					while(!found && pos.y < cameraTrans.position.y + 10) {
+					// Steps right in 0.5 steps across the view looking for a Backplane; a cast
+					// that hits nothing steps on too.
+					while(!found && pos.x < cameraTrans.position.x + 10) {
 						RaycastHit test = new RaycastHit();
-						if(Physics.Raycast(pos + new Vector3(0, 0, -10), Vector3.forward, out test)) {
-							if(test.collider.gameObject.tag == "Backplane") {
-								found = true;
-							} else {
-								pos += new Vector3(0.5f, 0, 0);
-							}
+						if(Physics.Raycast(pos + new Vector3(0, 0, -10), Vector3.forward, out test) && test.collider.gameObject.tag == "Backplane") {
+							found = true;
+						} else {
+							pos += new Vector3(0.5f, 0, 0);
 						}
 					}
 

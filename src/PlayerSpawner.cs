@@ -22,11 +22,11 @@ public class PlayerSpawner : MonoBehaviour {
         spawns = new List<GameObject>(GameObject.FindGameObjectsWithTag("Spawnpoint"));
         GameObject[] previousPlayers = GameObject.FindGameObjectsWithTag("Player");
 
+        PrepareForAnotherGame();
+
         if (spawns.Count > 0 && previousPlayers.Length == 0) {
             SpawnPlayers();
         }
-
-        PrepareForAnotherGame();
     }
 
 	public void PrepareForAnotherGame()
@@ -60,11 +60,8 @@ public class PlayerSpawner : MonoBehaviour {
         playing = isPlaying;
     }
 
-    /// <summary>
-    /// This returns played, not playing, the same as getPlayed.
-    /// </summary>
     public bool getPlaying(int player) {
-        return played[player];
+        return playing[player];
     }
 
     public bool getPlayed(int player) {

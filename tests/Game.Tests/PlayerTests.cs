@@ -122,6 +122,21 @@ public class PlayerTests : World {
 		Assert.Equal(1, GameManager.instance.playerStats[0].numDeath);
 	}
 
+	//god mode, for level building: a player caught beside the camera comes back across its view, backplane or not
+	[Fact]
+	public void GodModeBringsACaughtPlayerBackIntoTheView() {
+		MovementController player = RunLevel(0)[0];
+		foreach (BackPlane panel in Object.FindObjectsOfType<BackPlane>()) Object.Destroy(panel.gameObject);
+		EngineHost.Frame();
+		player.GodModeOn();
+		player.transform.position = new Vector3(40, 1.5f, 0);
+		System.Threading.Thread frame = new System.Threading.Thread(() => EngineHost.Frame()) { IsBackground = true };
+		frame.Start();
+		Assert.True(frame.Join(10000)); //the search once went on forever
+		Assert.True(player);
+		Assert.InRange(player.transform.position.x - Camera.main.transform.position.x, -11, 11);
+	}
+
 	[Fact]
 	public void AnimationSetterPlaysOnTheShownSkeletonWhatCurrAnimNames() {
 		MovementController player = RunLevel(0)[0];
