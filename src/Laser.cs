@@ -194,6 +194,9 @@ public class Laser : MonoBehaviour {
 					foreach (ParticleSystem spark in sparks.GetComponentsInChildren<ParticleSystem>()){
 						spark.GetComponent<ParticleSystem>().enableEmission = false;
 					}
+					foreach (AudioSource source in gameObject.GetComponentsInChildren<AudioSource>()){
+						source.Stop();
+					}
 					visible = false;
 				}
 				return false;
@@ -265,9 +268,9 @@ public class Laser : MonoBehaviour {
 
 	private void DrawLaser(){
 		if (line != null) {
-			if (lastBounceCount != bounceCount) {
-				line.SetVertexCount (bounceCount + 1);
-				lastBounceCount = bounceCount;
+			if (lastBounceCount != bounceLog.Count) {
+				line.SetVertexCount (bounceLog.Count + 1);
+				lastBounceCount = bounceLog.Count;
 			}
 			if (lastPos != transform.position) {
 				line.SetPosition (0, transform.position - Vector3.forward);
@@ -276,9 +279,9 @@ public class Laser : MonoBehaviour {
 			// bounceLog always has at least one entry here, since every FireLaser path adds a
 			// point before returning, except when bounceLimit is below 1.
 			length = QuickDist(transform.position, bounceLog[0]);
-			// Points are rewritten only when the first hit moves, so later segments can keep stale
-			// positions while the first hit stays put.
-			if (lastHit != bounceLog [0]) {
+			// Points are rewritten when the first hit moves or the beam bounces, since a later hit can
+			// move while the first stays put.
+			if (lastHit != bounceLog [0] || bounceLog.Count > 1) {
 				for (int i = 0; i < bounceLog.Count; i++) {
 					// Vertex 0 is the emitter, so log entry i goes to vertex i+1; subtracting
 					// forward pulls the line one unit toward the camera.

@@ -16,7 +16,7 @@ public class LightningHit : MonoBehaviour {
 			
 			// Samples 101 rays from y = pos + 2*height down to pos - 2*height, each with x
 			// jittered within one unit to the left, all fired along +Z.
-			if(Physics.Raycast(new Vector3(transform.position.x - 1 + Random.value, transform.position.y + height*((-l*2f/25f)+2), -1.1f), Vector3.forward, out hit)) {
+			if(Physics.Raycast(new Vector3(transform.position.x - 1 + Random.value, transform.position.y + height*((-l/25f)+2), -1.1f), Vector3.forward, out hit)) {
 				if(hit.collider.gameObject.tag == "Player") {
 					
 					GameObject player = hit.collider.gameObject;

@@ -33,10 +33,9 @@ public class PinbowBall : MonoBehaviour {
 			Destroy(gameObject);
 		}
 		if (Input.GetKeyDown(KeyCode.Alpha4)){
-			// Pressing 4 cycles through 0, 1 and 2 only, so once the ball leaves slot 3 it cannot
-			// return to it.
+			// Pressing 4 cycles through the four slots 0 to 3.
 			color ++;
-			if (color == 3)
+			if (color > 3)
 				color = 0;
 		}
 		if (color >= 0 && color < 4)

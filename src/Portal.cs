@@ -42,6 +42,7 @@ public class Portal : MonoBehaviour
         // colour.
         if (spriteColor == Color.white) {
             spriteColor = gameObject.GetComponent<SpriteRenderer>().color;
+            particleEffects.Clear();
             Vector3 darkenedColor = Vector3.zero;
             foreach (ParticleSystem part in gameObject.GetComponentsInChildren<ParticleSystem>()) {
                 darkenedColor.x = spriteColor.r;

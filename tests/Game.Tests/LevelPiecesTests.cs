@@ -102,6 +102,26 @@ public class LevelPiecesTests : World {
 	}
 
 	[Fact]
+	public void ALaserLineFollowsTheHitsAfterAMirrorUpToItsBounceLimit() {
+		RunLevel();
+		LineRenderer line = Piece<LineRenderer>(new Vector3(0, 8, 0), l => {
+			l.transform.rotation = Quaternion.Euler(0, 0, -90); //to the right, onto a mirror, then back to the left onto the other
+			Laser laser = l.gameObject.AddComponent<Laser>();
+			laser.reflectEnabled = true;
+			laser.bounceLimit = 2; //so it ends on the second mirror
+			laser.sparks = EngineHost.BuildAsset(() => Make<ParticleSystem>("Sparks").gameObject);
+		});
+		Make<BoxCollider>("Mirror").transform.position = new Vector3(5, 8, 0);
+		Transform back = Make<BoxCollider>("Mirror").transform;
+		back.position = new Vector3(-5, 8, 0);
+		EngineHost.Frames(3);
+		Assert.Equal(-4.5f, line.positions[^1].x, 3);
+		back.position = new Vector3(-8, 8, 0);
+		EngineHost.Frame();
+		Assert.Equal(-7.5f, line.positions[^1].x, 3);
+	}
+
+	[Fact]
 	public void APlayerWhoEntersAPortalComesOutAtTheExitWhenThePanelBehindDiffers() {
 		MovementController player = RunLevel(0)[0];
 		BackPlane panel = Panel(2);
@@ -147,6 +167,7 @@ public class LevelPiecesTests : World {
 		players[0].transform.position = new Vector3(-4, 1, 0);
 		players[1].transform.position = new Vector3(4, 1, 0);
 		Piece<LightningHit>(new Vector3(-3.5f, 1, 0)); //its rays fall within a unit to its left
+		Piece<LightningHit>(new Vector3(4.5f, 1 + 3 * 4.5f, 0)); //and reach two heights below it, not three
 		EngineHost.Frame();
 		Assert.True(players[0].getStunned());
 		Assert.False(players[1].getStunned());
@@ -154,6 +175,22 @@ public class LevelPiecesTests : World {
 		Assert.False(players[0].sprite.enabled);
 		EngineHost.Run(powerups.lightningSeconds + 0.1f);
 		Assert.True(players[0].sprite.enabled);
+	}
+
+	[Fact]
+	public void APinbowBallCyclesThroughTheFourColoursOnKeyFour() {
+		Manager();
+		Renderer trail = Piece<TrailRenderer>(Vector3.zero, t => t.gameObject.AddComponent<PinbowBall>());
+		EngineHost.Frame();
+		Color start = trail.material.color;
+		var seen = new System.Collections.Generic.HashSet<Color> { start };
+		for (int i = 0; i < 3; i++) {
+			EngineHost.Tap(KeyCode.Alpha4);
+			seen.Add(trail.material.color);
+		}
+		Assert.Equal(4, seen.Count);
+		EngineHost.Tap(KeyCode.Alpha4);
+		Assert.Equal(start, trail.material.color);
 	}
 
 	[Fact]
