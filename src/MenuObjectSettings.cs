@@ -215,10 +215,9 @@ public class MenuObjectSettings : MenuObject
 		case Settings.musicVol:
 			// Resets the repeat cooldown so holding the key keeps stepping the volume.
 			MenuObject.cooldownTimer = 0f;
-			// Steps of 0.1 are floats, so the value can end slightly below zero. The next press
-			// then clamps it to 0.
+			// Steps of 0.1 stop at 0, also from a value between two steps (a slider's or float drift).
 			if(musicVolume > 0)
-				musicVolume -= 0.1f;
+				musicVolume = Mathf.Max(musicVolume - 0.1f, 0);
 			else
 				musicVolume = 0;
 			MusicManager.SetVolume(musicVolume);
@@ -227,7 +226,7 @@ public class MenuObjectSettings : MenuObject
 		case Settings.sfxVol:
 			MenuObject.cooldownTimer = 0f;
 			if(sfxVolume > 0)
-				sfxVolume -= 0.1f;
+				sfxVolume = Mathf.Max(sfxVolume - 0.1f, 0);
 			else
 				sfxVolume = 0;
 			SoundManager.sfxVol = sfxVolume;
@@ -236,7 +235,7 @@ public class MenuObjectSettings : MenuObject
 		case Settings.voicesVol:
 			MenuObject.cooldownTimer = 0f;
 			if(voicesVolume > 0)
-				voicesVolume -= 0.1f;
+				voicesVolume = Mathf.Max(voicesVolume - 0.1f, 0);
 			else
 				voicesVolume = 0;
 			SoundManager.playerVol = voicesVolume;

@@ -3,6 +3,7 @@ using System.Text;
 using Steamworks;
 using System;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 // the manager for saving and loading all game related events
@@ -56,8 +57,8 @@ public static class SaveManager
         }
 
         PlayerPrefs.DeleteAll();
-        SaveData(true);
         saveFile.Clear();
+        SaveData(true);
     }
 
     public static void ClearDataNewAccount()
@@ -270,9 +271,11 @@ public static class SaveManager
         if (File.Exists(Application.persistentDataPath + saveName))
         {
             BinaryFormatter bf = new BinaryFormatter();
-            FileStream file = File.Open(Application.persistentDataPath + saveName, FileMode.Open);
-            saveFile = (SaveManager.SaveFile)bf.Deserialize(file);
-            file.Close();
+            bf.Binder = new SaveFileBinder();
+            using (FileStream file = File.Open(Application.persistentDataPath + saveName, FileMode.Open))
+            {
+                saveFile = (SaveManager.SaveFile)bf.Deserialize(file);
+            }
 
             if (saveFile.PlayerID != SteamUser.GetSteamID().GetAccountID().ToString())
             {
@@ -298,10 +301,23 @@ public static class SaveManager
         saveFile.PlayerID = SteamUser.GetSteamID().GetAccountID().ToString();
 
         BinaryFormatter bf = new BinaryFormatter();
-        FileStream file = File.Open(Application.persistentDataPath + saveName, FileMode.OpenOrCreate);
+        FileStream file = File.Open(Application.persistentDataPath + saveName, FileMode.Create);
         bf.Serialize(file, saveFile);
         file.Close();
         return true;
+    }
+
+    // the save file may only hold a SaveFile, matched by type name so saves from other builds still load
+    class SaveFileBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            if (typeName == typeof(SaveManager.SaveFile).FullName)
+            {
+                return typeof(SaveManager.SaveFile);
+            }
+            throw new SerializationException("Unexpected type in the save file: " + typeName);
+        }
     }
 
     // data structure for which information should be saved;

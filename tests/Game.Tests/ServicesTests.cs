@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using Steamworks;
 using UnityEngine;
 using Xunit;
@@ -99,6 +102,21 @@ public class ServicesTests : World, IDisposable {
 		SaveManager.saveFile = new SaveManager.SaveFile();
 		Assert.True(SaveManager.FileLoad());
 		Assert.Equal(12, SaveManager.saveFile.challengeMedals);
+		SaveManager.ClearData();
+		SaveManager.FileLoad();
+		Assert.Equal(0, SaveManager.saveFile.challengeMedals);
+	}
+
+	[Fact]
+	public void ASaveFileHoldingSomethingElseIsRefusedAndTheNextSaveReplacesIt() {
+		SaveManager.FileLoad();
+		using (FileStream file = File.Create(Application.persistentDataPath + "/" + SteamUser.GetSteamID().GetAccountID() + "runb.bow"))
+			new BinaryFormatter().Serialize(file, new List<string> { "not a save" });
+		Assert.Throws<SerializationException>(() => SaveManager.FileLoad());
+		SaveManager.saveFile.challengeMedals = 3;
+		SaveManager.SaveData(true);
+		Assert.True(SaveManager.FileLoad());
+		Assert.Equal(3, SaveManager.saveFile.challengeMedals);
 	}
 
 	[Fact]
