@@ -100,7 +100,7 @@ public static class MusicManager {
 	}
 
 	public static void Pause(bool pause) {
-		if (GetIsPlaying()) {
+		if (musicPlayer != null) {
 			musicPlayer.Pause(pause);
 		}
 	}

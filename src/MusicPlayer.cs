@@ -53,6 +53,13 @@ public class MusicPlayer : MonoBehaviour {
                 // Without a current clip there is no progress to match.
                 matchTime = false;
             }
+            if (fadeSource != null) {
+                // A fade still running is dropped: the new song replaces it.
+                Destroy(fadeSource);
+                crossFadeTotal = 0.0f;
+                crossFadeTime = 0.0f;
+                source.volume = MusicManager.GetVolume();
+            }
             if (crossFade == 0.0f) {
                 float percent = 0.0f;
                 if (matchTime) {
@@ -68,6 +75,7 @@ public class MusicPlayer : MonoBehaviour {
                 }
                 source.Play();
                 playList.Clear();
+                source.loop = true;
             }
             else {
                 // The new song fades in on a second source that later replaces source, and the

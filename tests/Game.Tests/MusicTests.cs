@@ -40,6 +40,41 @@ public class MusicTests : World {
 	}
 
 	[Fact]
+	public void APlayDuringACrossFadeReplacesIt() {
+		MusicManager.Play("Forest");
+		EngineHost.Frame();
+		MusicManager.Play("Space", true, 1f);
+		EngineHost.Run(0.5f);
+		MusicManager.Play("Desert", true, 1f);
+		EngineHost.Run(0.6f);
+		Assert.False(Playing("Space"));
+		Assert.Equal("Forest", MusicManager.GetWhatIsPlaying()); //the new fade starts from the beginning
+		MusicManager.Play("Snow");
+		EngineHost.Run(1.1f);
+		Assert.Equal("Snow", MusicManager.GetWhatIsPlaying());
+		Assert.Equal(MusicManager.GetVolume(), Source().volume, 3);
+		Assert.Single(Object.FindObjectOfType<MusicPlayer>().GetComponents<AudioSource>());
+	}
+
+	[Fact]
+	public void ASongPlayedAfterAQueuedOneLoops() {
+		MusicManager.Play("Forest");
+		MusicManager.Play("Space", false);
+		MusicManager.Play("Desert");
+		EngineHost.Run(1.5f); //past the end of the 1 s clip
+		Assert.Equal("Desert", MusicManager.GetWhatIsPlaying());
+	}
+
+	[Fact]
+	public void PausedMusicResumes() {
+		MusicManager.Play("Forest");
+		MusicManager.Pause(true);
+		Assert.False(MusicManager.GetIsPlaying());
+		MusicManager.Pause(false);
+		Assert.True(MusicManager.GetIsPlaying());
+	}
+
+	[Fact]
 	public void MusicSetterStopsTheMusicWithAnEmptySong() {
 		MusicManager.Play("Forest");
 		MusicSetter setter = null;
