@@ -751,7 +751,6 @@ public class MovementController : Photon.MonoBehaviour {
 			}
 		}  else if(atkNum == 4 && !isStunned && !isTaunting && maxWalk == startMaxWalk) {
 			attackTimer = 0;
-			gameManager.playerStats[playerNum].numPunch += 1;
 			Destroy(currPunch);
 			Punch(4, true);
 		}

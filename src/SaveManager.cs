@@ -152,6 +152,7 @@ public static class SaveManager
         if(!string.IsNullOrEmpty(tempString))
         {
             BinaryFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new SaveFileBinder();
             MemoryStream stream = new MemoryStream(Convert.FromBase64String(tempString));
             return (int[])formatter.Deserialize(stream);
         }
@@ -172,6 +173,7 @@ public static class SaveManager
         if (!string.IsNullOrEmpty(tempString))
         {
             BinaryFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new SaveFileBinder();
             MemoryStream stream = new MemoryStream(Convert.FromBase64String(tempString));
             return (float[])formatter.Deserialize(stream);
         }
@@ -192,6 +194,7 @@ public static class SaveManager
         if (!string.IsNullOrEmpty(tempString))
         {
             BinaryFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new SaveFileBinder();
             MemoryStream stream = new MemoryStream(Convert.FromBase64String(tempString));
             return (string[])formatter.Deserialize(stream);
         }
@@ -212,6 +215,7 @@ public static class SaveManager
         if (!string.IsNullOrEmpty(tempString))
         {
             BinaryFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new SaveFileBinder();
             MemoryStream stream = new MemoryStream(Convert.FromBase64String(tempString));
             return (bool[])formatter.Deserialize(stream);
         }
@@ -307,7 +311,8 @@ public static class SaveManager
         return true;
     }
 
-    // the save file may only hold a SaveFile, matched by type name so saves from other builds still load
+    // saved data may only hold a SaveFile, matched by type name so saves from other builds still load, or plain arrays,
+    // which never reach the binder
     class SaveFileBinder : SerializationBinder
     {
         public override Type BindToType(string assemblyName, string typeName)

@@ -108,11 +108,15 @@ public class ServicesTests : World, IDisposable {
 	}
 
 	[Fact]
-	public void ASaveFileHoldingSomethingElseIsRefusedAndTheNextSaveReplacesIt() {
+	public void SavedDataHoldingSomethingElseIsRefusedAndTheNextSaveReplacesIt() {
 		SaveManager.FileLoad();
 		using (FileStream file = File.Create(Application.persistentDataPath + "/" + SteamUser.GetSteamID().GetAccountID() + "runb.bow"))
 			new BinaryFormatter().Serialize(file, new List<string> { "not a save" });
 		Assert.Throws<SerializationException>(() => SaveManager.FileLoad());
+		MemoryStream other = new MemoryStream();
+		new BinaryFormatter().Serialize(other, new List<string> { "not an array of flags" });
+		SaveManager.SaveString("flags", Convert.ToBase64String(other.ToArray()));
+		Assert.Throws<SerializationException>(() => SaveManager.LoadBoolArray("flags"));
 		SaveManager.saveFile.challengeMedals = 3;
 		SaveManager.SaveData(true);
 		Assert.True(SaveManager.FileLoad());
