@@ -226,11 +226,11 @@ public class MovementController : Photon.MonoBehaviour {
 						boostMod = Mathf.Min(Mathf.SmoothStep(0, 1, timePercentage/boostSmooth), Mathf.SmoothStep(0, 1, (1-timePercentage)/boostSmooth));
 					}
 					if(Mathf.Abs(boostDir.x) > Mathf.Abs(boostDir.y)) {
-						// CheckWall returns true when the path is clear, so "stuck" being true
+						// CheckWall returns true when the path is clear, so "pathClear" being true
 						// means the boost may go on. The check runs along the ground tangent, so
 						// boosts follow slopes.
-						bool stuck = CheckWall(Mathf.Sign(movingDir.x)*new Vector3(groundNorm.y, -groundNorm.x, 0), false);
-						if(stuck) {
+						bool pathClear = CheckWall(Mathf.Sign(movingDir.x)*new Vector3(groundNorm.y, -groundNorm.x, 0), false);
+						if(pathClear) {
 							//remember that the x and y are relative to the player
 							myRigidbody.velocity = RelToWorld(boostDir.x*boostSpeed*boostMod*RelVel(groundNorm.y, -groundNorm.x));
 						} else {
@@ -245,8 +245,8 @@ public class MovementController : Photon.MonoBehaviour {
 							myRigidbody.velocity = RelToWorld(Mathf.Clamp(RelVel().x, -maxWalk, maxWalk), Mathf.Clamp(RelVel().y, -maxFall, maxFall));
 						}
 					} else {
-						bool stuck = CheckWall(RelToWorld(boostDir.normalized*boostSpeed), false);
-						if(stuck) {
+						bool pathClear = CheckWall(RelToWorld(boostDir.normalized*boostSpeed), false);
+						if(pathClear) {
 							//actually do the boosting
 							myRigidbody.velocity = RelToWorld(boostDir.normalized*boostSpeed*boostMod);
 						} else if(CheckWall(RelToWorld(transform.up*boostSpeed), false) && boostDir.y > 0) {
@@ -1337,20 +1337,20 @@ public class MovementController : Photon.MonoBehaviour {
 	//add a collider to the list of ignored colliders which prevents the player from colliding with their own platforms
 	private void AddIgnoredCollider(Collider other) {
 		Physics.IgnoreCollision(collider, other, true);
-		bool noSlot = false;
+		bool stored = false;
 		// Fills the first empty slot, or stops at the first matching entry.
 		for(int i = 0; i < ignoredColliders.Length; i++) {
 			if(ignoredColliders[i] == null) {
 				ignoredColliders[i] = other;
-				noSlot = true;
+				stored = true;
 				i = ignoredColliders.Length;
 			} else if(ignoredColliders[i] == other) {
-				noSlot = true;
+				stored = true;
 				i = ignoredColliders.Length;
 			}
 		}
 		// When the array is full it grows by one, but the new collider is not stored.
-		if(!noSlot) {
+		if(!stored) {
 			Collider[] newArray = new Collider[ignoredColliders.Length + 1];
 			for(int i = 0; i < ignoredColliders.Length; i++) {
 				newArray[i] = ignoredColliders[i];
