@@ -483,7 +483,7 @@ public class MovementController : Photon.MonoBehaviour {
 					immuneTimer = 0.02f;
 					// The normal depth is -2.75 plus playerNum/100, so each player draws at a
 					// slightly different depth.
-					float zMod = sprite.transform.localPosition.z > -10 ? -100f : (-2.75f + (float)playerNum/(float)100);
+					float zMod = sprite.transform.localPosition.z > -10 ? -100f : (-2.75f + playerNum/100f);
 					foreach(MeshRenderer child in GetComponentsInChildren<MeshRenderer>()) {
 						if(child.gameObject.name == "ValSprite" || child.gameObject.name == "HueSprite") {
 							child.transform.localPosition = new Vector3(-0.0541687f, -0.5327988f, zMod);
@@ -495,7 +495,7 @@ public class MovementController : Photon.MonoBehaviour {
 				if(invulnTimer <= 0) {
 					foreach(MeshRenderer child in GetComponentsInChildren<MeshRenderer>()) {
 						if(child.gameObject.name == "ValSprite" || child.gameObject.name == "HueSprite") {
-							child.transform.localPosition = new Vector3(-0.0541687f, -0.5327988f, -2.75f + (float)playerNum/(float)100);
+							child.transform.localPosition = new Vector3(-0.0541687f, -0.5327988f, -2.75f + playerNum/100f);
 						}
 					}
 					immuneTimer = 0;
@@ -705,7 +705,7 @@ public class MovementController : Photon.MonoBehaviour {
 		// flash.
 		foreach(MeshRenderer child in GetComponentsInChildren<MeshRenderer>()) {
 			if(child.gameObject.name == "ValSprite" || child.gameObject.name == "HueSprite") {
-				child.transform.localPosition = new Vector3(-0.0541687f, -0.5327988f, -2.75f + (float)playerNum/(float)100);
+				child.transform.localPosition = new Vector3(-0.0541687f, -0.5327988f, -2.75f + playerNum/100f);
 			}
 		}
 
@@ -1715,7 +1715,7 @@ public class MovementController : Photon.MonoBehaviour {
 			invulnTimer -= Time.deltaTime;
 				if(!isStunned && immuneTimer <= 0) {
 					immuneTimer = 0.02f;
-					float zMod = sprite.transform.localPosition.z > -10 ? -100f : (-2.75f + (float)playerNum/(float)100);
+					float zMod = sprite.transform.localPosition.z > -10 ? -100f : (-2.75f + playerNum/100f);
 					foreach(MeshRenderer child in GetComponentsInChildren<MeshRenderer>()) {
 						if(child.gameObject.name == "ValSprite" || child.gameObject.name == "HueSprite") {
 							child.transform.localPosition = new Vector3(-0.0541687f, -0.5327988f, zMod);
@@ -1727,7 +1727,7 @@ public class MovementController : Photon.MonoBehaviour {
 			if(invulnTimer <= 0) {
 				foreach(MeshRenderer child in GetComponentsInChildren<MeshRenderer>()) {
 					if(child.gameObject.name == "ValSprite" || child.gameObject.name == "HueSprite") {
-						child.transform.localPosition = new Vector3(-0.0541687f, -0.5327988f, -2.75f + (float)playerNum/(float)100);
+						child.transform.localPosition = new Vector3(-0.0541687f, -0.5327988f, -2.75f + playerNum/100f);
 					}
 				}
 				immuneTimer = 0;
@@ -1751,7 +1751,7 @@ public class MovementController : Photon.MonoBehaviour {
 			playerNum = remoteNum;
 			// Each player number moves the sprite by playerNum/50 in z, which stops players from
 			// z-fighting.
-			MoveSpriteInZ(playerNum/(float)50);
+			MoveSpriteInZ(playerNum/50f);
 			foreach(MeshRenderer child in GetComponentsInChildren<MeshRenderer>()) {
 	            child.enabled = false;
 	            if(child.GetComponent<SkeletonAnimation>()) {
