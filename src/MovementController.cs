@@ -1453,7 +1453,7 @@ public class MovementController : Photon.MonoBehaviour {
 			sprite.GetComponent<MeshRenderer>().enabled = false;
 			skel.enabled = true;
 			// Picks animation 17 or 18 depending on whether the player faces the attacker.
-			setter.ChangeCurrentAnimation(transform.position.x > otherPos.x && (IsLookingRight()) || transform.position.x < otherPos.x && !IsLookingRight() ? 18 : 17);
+			setter.ChangeCurrentAnimation(transform.position.x > otherPos.x && (IsLookingRight()) || transform.position.x < otherPos.x && !IsLookingRight() ? (int)PlayerAnimations.DeathBack : (int)PlayerAnimations.DeathFront);
             if(transform.position.x < otherPos.x) {
                 move.movements[0].linearMovement.direction = new Vector3(-move.movements[0].linearMovement.direction.x, move.movements[0].linearMovement.direction.y, 0);
             }
@@ -1967,7 +1967,7 @@ public class MovementController : Photon.MonoBehaviour {
 		// Angle in degrees between two vectors, computed from the dot product; the constant is
 		// 180/pi. Rounding can push the cosine just past plus or minus 1, and then Acos returns
 		// NaN, so a comparison such as "< 5" comes out false for parallel vectors.
-		return Mathf.Acos((a.x * b.x + a.y * b.y + a.z * b.z)/(Mathf.Sqrt(a.x * a.x + a.y * a.y + a.z * a.z) * Mathf.Sqrt(b.x * b.x + b.y * b.y + b.z * b.z)))*57.295779513082320876798154814105f;
+		return Mathf.Acos((a.x * b.x + a.y * b.y + a.z * b.z)/(Mathf.Sqrt(a.x * a.x + a.y * a.y + a.z * a.z) * Mathf.Sqrt(b.x * b.x + b.y * b.y + b.z * b.z)))*Mathf.Rad2Deg;
 	}
 
 	//convert world coordinates to relative coordinates, to get the velocity
