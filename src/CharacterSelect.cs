@@ -267,7 +267,7 @@ public class CharacterSelect : MonoBehaviour {
 
                     int nextCostumeNum = currentCostume;
                     int lastCostume = currentCostume;
-                    bool next;
+                    bool toCharacter;
 
                     if (owned)
                     {
@@ -334,12 +334,12 @@ public class CharacterSelect : MonoBehaviour {
                         if((nextCostumeNum == 1 && !costumesManager.GetAnyCharactersUnlocked()) || nextCostumeNum == 0)
                         {
                             nextCostumeNum = costumesManager.GetGenderSwapCostume(currentCostume);
-                            next = false;
+                            toCharacter = false;
                         }
                         else
                         {
                             nextCostumeNum = nextCostumeNum == costumesManager.costumes.Length - 1 ? 0 : nextCostumeNum + 1;
-                            next = true;
+                            toCharacter = true;
                         }
 
                         waitingForACostume = true;
@@ -347,7 +347,7 @@ public class CharacterSelect : MonoBehaviour {
                         // one is requested right after, so the host can give it back or pick the
                         // next free colour.
                         costumesManagerPhotonView.RPC("FreeColor", PhotonTargets.MasterClient, currentColour, lastCostume, playerNum);
-                        RequestColor(currentColour, nextCostumeNum, false, next);
+                        RequestColor(currentColour, nextCostumeNum, false, toCharacter);
                         SetCooldown(countdownTime);
                     }
 
@@ -374,17 +374,17 @@ public class CharacterSelect : MonoBehaviour {
                         if(nextCostumeNum == 1 || (nextCostumeNum == 0 && !costumesManager.GetAnyCharactersUnlocked()))
                         {
                             nextCostumeNum = costumesManager.GetGenderSwapCostume(currentCostume);
-                            next = false;
+                            toCharacter = false;
                         }
                         else
                         {
                             nextCostumeNum = nextCostumeNum == 0 ? costumesManager.costumes.Length - 1 : nextCostumeNum - 1;
-                            next = true;
+                            toCharacter = true;
                         }
 
                         waitingForACostume = true;
                         costumesManagerPhotonView.RPC("FreeColor", PhotonTargets.MasterClient, currentColour, lastCostume, playerNum);
-                        RequestColor(currentColour, nextCostumeNum, true, next);
+                        RequestColor(currentColour, nextCostumeNum, true, toCharacter);
                         SetCooldown(countdownTime);
                     }
 
