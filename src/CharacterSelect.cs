@@ -432,11 +432,11 @@ public class CharacterSelect : MonoBehaviour {
                         // Colours wrap over 0 to 8: 8 goes to 0, and in the left case 0 goes to 8.
                         nextColour = currentColour == 8 ? 0 : currentColour + 1;
 
-                        // Despite the name this is the base costume index (1 val, 0 hue), sent to
+                        // This is the base costume index (1 val, 0 hue), sent to
                         // the host as the costume the freed colour belonged to.
-                        int lastColour = costumesManager.costumes[currentCostume].femaleSkeleton ? 1 : 0;
+                        int baseCostume = costumesManager.costumes[currentCostume].femaleSkeleton ? 1 : 0;
                         waitingForACostume = true;
-                        costumesManagerPhotonView.RPC("FreeColor", PhotonTargets.MasterClient, currentColour, lastColour, playerNum);
+                        costumesManagerPhotonView.RPC("FreeColor", PhotonTargets.MasterClient, currentColour, baseCostume, playerNum);
                         RequestColor(nextColour, currentCostume, false, false);
                         SetCooldown(countdownTime);
                     }
@@ -448,9 +448,9 @@ public class CharacterSelect : MonoBehaviour {
 
                         nextColour = currentColour == 0 ? 8 : currentColour - 1;
 
-                        int lastColour = costumesManager.costumes[currentCostume].femaleSkeleton ? 1 : 0;
+                        int baseCostume = costumesManager.costumes[currentCostume].femaleSkeleton ? 1 : 0;
                         waitingForACostume = true;
-                        costumesManagerPhotonView.RPC("FreeColor", PhotonTargets.MasterClient, currentColour, lastColour, playerNum);
+                        costumesManagerPhotonView.RPC("FreeColor", PhotonTargets.MasterClient, currentColour, baseCostume, playerNum);
                         RequestColor(nextColour, currentCostume, true, false);
                         SetCooldown(countdownTime);
                     }
