@@ -70,13 +70,13 @@ public class MenuObjectRunbow : MenuObject
 					foreach(CharacterSelect cs in UnityEngine.Object.FindObjectsOfType<CharacterSelect>())
 					{
 						// Any CharacterSelect state above zero counts as ready.
-						bool isIt = ((int)cs.state) > 0;
-						pv.RPC("SetReadyPlayers", PhotonTargets.MasterClient, cs.playerNum, isIt);
-                        if (isIt)
+						bool isReady = ((int)cs.state) > 0;
+						pv.RPC("SetReadyPlayers", PhotonTargets.MasterClient, cs.playerNum, isReady);
+                        if (isReady)
                         {
                             Debug.Log("Calling AddPlayerToLists with parameters: " + cs.playerNum + ", 0, " + NetworkManager.playersControl[cs.playerNum] + "; from MOR.Activate");
                         }
-						if(isIt)
+						if(isReady)
 						{	//Patch 05/05/16 - Also need to update the name
 							NetworkManager.instance.photonView.RPC("AddPlayerToLists", PhotonTargets.All, cs.playerNum, NetworkManager.playersControl[cs.playerNum], NetworkManager.playerNames[cs.playerNum], 0);//0 is the pet, in this case none
 						}
