@@ -21,13 +21,13 @@ public class LightningHit : MonoBehaviour {
 					
 					GameObject player = hit.collider.gameObject;
 					
-					int pt = player.GetComponent<MovementController>().playerNum;
+					int playerNum = player.GetComponent<MovementController>().playerNum;
 					
 					// One ray per player is enough; without this flag, a single player is stunned
 					// again for every ray that hits them.
-					if(!playersHit[pt]) {
+					if(!playersHit[playerNum]) {
 						
-						playersHit[pt] = true;
+						playersHit[playerNum] = true;
 						
 						player.GetComponent<MovementController>().stun(pu.lightningSeconds, true);
 						
@@ -35,7 +35,7 @@ public class LightningHit : MonoBehaviour {
 							mc.enabled = false;
 						
 						
-						GameObject jolt = GameManager.instance.GetComponent<CostumesManager>().GetCostume(pt).femaleSkeleton ? pu.electrifiedValObject : pu.electrifiedHueObject;
+						GameObject jolt = GameManager.instance.GetComponent<CostumesManager>().GetCostume(playerNum).femaleSkeleton ? pu.electrifiedValObject : pu.electrifiedHueObject;
 						
 						GameObject elec = (GameObject)Instantiate(jolt, player.transform.position + new Vector3(0.15f, 0.15f, -8.5f), Quaternion.identity);
 						
