@@ -21,7 +21,7 @@ public class BackPlane : MonoBehaviour
     public void SetColor(int newColor)
     {
         backNumber = newColor;
-        // The level's palette, with the same stand-ins Platform uses for its own palette.
+        // The level's palette, with the same substitutes Platform uses for its own palette.
         LevelManager levelManager = FindObjectOfType<LevelManager>();
         ColourPalette palette = levelManager ? levelManager.levelPalette : ColourPalette.shuffle;
         if (palette == ColourPalette.original || (palette == ColourPalette.waterfall && GameManager.instance.gameMode == 4))
