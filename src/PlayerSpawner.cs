@@ -196,16 +196,16 @@ public class PlayerSpawner : MonoBehaviour {
         // The key is score * 10 + slot, so slot breaks score ties: score 2 in slot 3 gives 23 and
         // beats 21. The result is the number of players ranked higher.
         int p = gameManager.getScore(playerNum) * 10 + playerNum;
-        int num = 0;
+        int rank = 0;
         int comp = 0;
         for (int i = 0; i < numPlayers; i++) {
             if (i != playerNum && playing[i]) {
                 comp = gameManager.getScore(i) * 10 + i;
                 if (comp > p) {
-                    num++;
+                    rank++;
                 }
             }
         }
-        return num;
+        return rank;
     }
 }
