@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -607,10 +606,6 @@ public class MenuObjectGallery : MenuObject
 		hsa.ForceUpdate();
 		SetName(thisCostume);
 	}
-
-	static Dictionary<string, int> cn;
-
-	static Dictionary<string, int> co;
 
 	void SetName(Costume tempCostume)
 	{

@@ -226,9 +226,7 @@ public class MovementController : Photon.MonoBehaviour {
 						boostMod = Mathf.Min(Mathf.SmoothStep(0, 1, timePercentage/boostSmooth), Mathf.SmoothStep(0, 1, (1-timePercentage)/boostSmooth));
 					}
 					if(Mathf.Abs(boostDir.x) > Mathf.Abs(boostDir.y)) {
-						// CheckWall returns true when the path is clear, so "pathClear" being true
-						// means the boost may go on. The check runs along the ground tangent, so
-						// boosts follow slopes.
+						// The check runs along the ground tangent, so boosts follow slopes.
 						bool pathClear = CheckWall(Mathf.Sign(movingDir.x)*new Vector3(groundNorm.y, -groundNorm.x, 0), false);
 						if(pathClear) {
 							//remember that the x and y are relative to the player
